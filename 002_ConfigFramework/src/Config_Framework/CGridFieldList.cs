@@ -1,0 +1,24 @@
+namespace de.welvavia.config_framework
+{
+	/// <summary>
+	/// Klasse um eine Liste im Grid zu repraesentieren
+	/// </summary>
+    public class CGridFieldList : CGridFieldBase
+    {
+		/// <summary>
+		/// CTOR
+		/// </summary>
+		/// <param name="_id">Identifikationszahl</param>
+		/// <param name="_name">plugin_internal rausgegebener Wert ?</param>
+		/// <param name="_comment">Protokollkommentar</param>
+		/// <param name="_listItems">Werte der Liste</param>
+		/// <param name="_object">Objekttyp zum Exportieren in das Feld als Data Transfer Object (DTO)</param>
+        /// <param name="_member">Feldname im DTO </param>
+        public CGridFieldList(int _id, string _name, string _comment, object[] _listItems, object _object, string _member)
+        {
+            this._LineType = GridLineType.List;
+            this._Extended = _listItems;
+            this.Init(_id, _name, _object, _member, _comment);
+        }
+    }
+}

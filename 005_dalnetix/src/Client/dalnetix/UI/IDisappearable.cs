@@ -1,0 +1,7 @@
+namespace dalnetix.UI
+{
+    public interface IDisappearable
+    {
+        void Disappear();
+    }
+}

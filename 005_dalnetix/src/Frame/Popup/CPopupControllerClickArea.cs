@@ -1,0 +1,79 @@
+using dalnetix.UI.Extension;
+using dalnetix.UI.Popup;
+using System;
+using System.Linq;
+
+using System.Windows;
+using System.Windows.Controls;
+
+namespace dalnetix.UI.Panel
+{
+  public abstract class CPopupControllerClickArea<P> : CCustomClickArea
+    where P : System.Windows.Controls.Panel
+  {
+    private P frame;
+    private CPopup popup;
+
+    private int level;
+    private int modality;
+
+    private bool initialized;
+
+    protected abstract void Click(Point position);
+
+    public CPopupControllerClickArea(CCustomClickArea.Data data,
+                          int level,
+                          int modality) : base(data)
+    {
+      this.level = level;
+      this.modality = modality;
+    }
+
+    public P Frame
+    {
+      get { return frame; }
+    }
+
+    public CPopup Popup
+    {
+      get { return popup; }
+      protected set { popup = value; }
+    }
+
+    public override void run(Action<Point> action)
+    {
+      base.run(action);
+
+      frame = Parent as P;
+
+      try
+      {
+        System.Windows.Controls.Panel[] parents = PanelExtensions.GetParents(this, Math.Max(level, modality));
+
+        if (parents[level] != null)
+        {
+          if (initialized)
+            popup.Enable();
+          else
+          {
+            popup.Run(parents[level]);
+            initialized = true;
+          }
+
+          if (parents[modality] != null)
+            popup.Modality = (CPopup.AncestryModality) modality;
+        }
+      }
+      catch (Exception ex)
+      {
+        CLog.logError(GetType().FullName, ex);
+      }
+    }
+
+    protected virtual void OnFinish(CPopup.PopupResult result)
+    {
+      if (popup != null)
+        popup.Hide();
+    }
+  }
+}

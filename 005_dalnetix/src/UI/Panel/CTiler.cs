@@ -1,0 +1,41 @@
+using System.Windows.Controls;
+using dalnetix.UI.Frame;
+
+namespace dalnetix.UI.Panel
+{
+    public sealed class CTiler : Tiler<CFrame>
+    {
+        public CTiler()
+            : this(Design.Default)
+        { }
+
+        public CTiler(Configuration configuration)
+            : base(configuration)
+        { }
+
+        public CTiler(Design design)
+            : base(design)
+        { }
+
+        public static CTiler Create(System.Windows.Controls.Panel display)
+        {
+            return Create(Design.Default, display);
+        }
+
+        public static CTiler Create(Configuration configuration, System.Windows.Controls.Panel display)
+        {
+            return Create(new CTiler(configuration), display);
+        }
+
+        public static CTiler Create(Design design, System.Windows.Controls.Panel display)
+        {
+            return Create(new CTiler(design), display);
+        }
+
+        private static CTiler Create(CTiler tiler, System.Windows.Controls.Panel display)
+        {
+            display.Children.Add(tiler);
+            return tiler;
+        }
+    }
+}

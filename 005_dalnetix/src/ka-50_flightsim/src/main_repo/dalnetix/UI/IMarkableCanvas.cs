@@ -1,0 +1,8 @@
+namespace dalnetix.UI
+{
+    public interface IMarkableCanvas
+    {
+        void Mark();
+        void Unmark();
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace dalnetix.Core.Attribute
+{
+    public interface INumericAttribute
+    {
+        int AsInteger { get; }
+    }
+}

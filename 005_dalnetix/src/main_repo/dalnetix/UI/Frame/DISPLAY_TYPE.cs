@@ -1,0 +1,9 @@
+namespace dalnetix.UI.Frame
+{
+    public enum DISPLAY_TYPE
+    {
+        dtSingle = 1,
+        dtDouble,
+        dtTriple
+    }
+}

@@ -1,0 +1,7 @@
+namespace dalnetix.UI
+{
+    public interface IPopupVisualParent
+    {
+        double TopOffset { get; }
+    }
+}

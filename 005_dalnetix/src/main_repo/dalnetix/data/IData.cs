@@ -1,0 +1,9 @@
+using System.Xml;
+
+namespace dalnetix.Data
+{
+    public interface IData
+    {
+        void LoadData(XmlReader xml);
+    }
+}

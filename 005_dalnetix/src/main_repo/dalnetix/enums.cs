@@ -1,0 +1,16 @@
+namespace dalnetix
+{
+	public enum clientType
+	{
+		ctUnknown,
+		ctQuadClient,
+		ctPluginClient
+	}
+
+	public enum SHAPE_TYPE
+	{
+		RECTANGLE,
+		CIRCLE,
+		ELLIPSE
+	}
+}
