@@ -3,7 +3,6 @@ using System.IO;
 using System.Text.RegularExpressions;
 using System.Xml;
 using System.Collections.Generic;
-using de.welvavia.qcm;
 using ICSharpCode.SharpZipLib.Zip;
 using System.Windows.Forms;
 

@@ -48,7 +48,7 @@ namespace de.welvavia.config_system
             
             if (args.Length >= 5) {
             	expertPath = args[4];
-            } else {
+            } else if (basePath.IndexOf(expertName) >= 0) {
                 
                 expertFolder = basePath.Substring(basePath.IndexOf(expertName));
                 expertFolder = expertFolder.Substring(0, expertFolder.IndexOf('\\'));

@@ -72,7 +72,7 @@ namespace de.welvavia.config_system
             // Templates
             CPlugInManager.Templates.Init(CConfig.TemplatePath, EPlugInType.Template);
             // Menü-Images
-            CPlugInManager.MenuImages.Init(CConfig.ClientPath, EPlugInType.MenuImages);
+            CPlugInManager.MenuImages.Init(CConfig.ClientPath, EPlugInType.MenuImage);
             this.lvPlugins.BeginUpdate();
             try
             {

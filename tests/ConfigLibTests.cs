@@ -1,0 +1,22 @@
+// Tests of config_lib (004): translation, on which the config system's start rests.
+using System.IO;
+using de.welvavia.config_lib;
+using Xunit;
+
+public class ConfigLibTests
+{
+    [Fact]
+    public void Translate_TakesLanguageEntryThenDefaultThenKey()
+    {
+        string file = Path.GetTempFileName();
+        File.WriteAllText(file, "<language><section key=\"#system\">"
+            + "<text key=\"wincaption\" default=\"Config system\"><lang id=\"de\" value=\"Systemverwaltung\"/></text>"
+            + "<text key=\"root\" default=\"Quad\"/></section></language>");
+        var lng = new CTranslate { LanguageCode = "de" };
+        lng.Open(file);
+        Assert.Equal("Systemverwaltung", lng.Translate("#system.wincaption"));
+        Assert.Equal("Quad", lng.Translate("#system.root"));
+        Assert.Equal("#system.unknown", lng.Translate("#system.unknown"));
+        File.Delete(file);
+    }
+}
