@@ -156,6 +156,7 @@ namespace de.welvavia.config_system
                     li.SubItems[2].Text = plugin.Manufacturer;
                     li.SubItems[3].Text = plugin.Contact;
                     li.SubItems[4].Text = plugin.InternalID;
+                    li.Tag = plugin;
                     break;
                 }
             }
