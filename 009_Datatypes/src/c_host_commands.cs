@@ -31,8 +31,8 @@ namespace Quadconverter.OutputFiles
         public static string user_uhr_filename = "\\hsupload\\quad\\system\\user_uhr.txt";
         // ---  ---  ---  ---  ---  ---  ---  ---  ---  ---  ---  ---  ---  ---  ---  ---  ---  ---  ---  ---  ---  ---
 
-        public static List<string> filelist;
-        public static List<string> filelistPublic;
+        public static List<string> filelist = new List<string>();
+        public static List<string> filelistPublic = new List<string>();
 
         public static void write_user_ko(Dictionary<long, UInt64> _KOsToUsergrps)
         {

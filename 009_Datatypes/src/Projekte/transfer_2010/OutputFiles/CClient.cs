@@ -97,7 +97,7 @@ namespace Quadconverter.OutputFiles
                         genImg = b.img;
                         if (design != CReader.nameDesign5 && design != CReader.nameDesign6 && !m.Contains(genImg))
                         {
-                            CLog.logError("Konnte Icon '" + genImg + "' ' in Design '" + design + "' für Button '" + b.caption + "' nicht finden.", CLog.Errortype.warning, "kwbutimgnf", CLog.Itemtype.menu, b.id);
+                            CLog.logError("Konnte Icon '" + genImg + "' ' in Design '" + design + "' für Button '" + b.caption + "' nicht finden.", CLog.Errortype.warning, "kwbutimgnf", CLog.Itemtype.myTouchButton, b.id);
                         }
                     }
                 }
