@@ -121,5 +121,15 @@ namespace dalnetix.Net.Util
 
             return result;
         }
+
+
+
+        /// <summary> MAC address of the first running network interface that is no loopback, "" without one. </summary>
+        public static string RequestMACAddress()
+        {
+            NetworkInterface nic = NetworkInterface.GetAllNetworkInterfaces().FirstOrDefault(n =>
+                n.OperationalStatus == OperationalStatus.Up && n.NetworkInterfaceType != NetworkInterfaceType.Loopback);
+            return nic != null ? nic.GetPhysicalAddress().ToString() : "";
+        }
     }
 }

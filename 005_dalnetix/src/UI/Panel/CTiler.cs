@@ -6,7 +6,7 @@ namespace dalnetix.UI.Panel
     public sealed class CTiler : Tiler<CFrame>
     {
         public CTiler()
-            : this(Design.Default)
+            : this(Design.Grid_2x3)
         { }
 
         public CTiler(Configuration configuration)
@@ -19,7 +19,7 @@ namespace dalnetix.UI.Panel
 
         public static CTiler Create(System.Windows.Controls.Panel display)
         {
-            return Create(Design.Default, display);
+            return Create(Design.Grid_2x3, display);
         }
 
         public static CTiler Create(Configuration configuration, System.Windows.Controls.Panel display)

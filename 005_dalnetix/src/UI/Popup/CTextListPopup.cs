@@ -8,6 +8,9 @@ namespace dalnetix.UI.Popup
     {
         protected static Data data;
 
+        /// <summary> Keys of the page buttons, beside CTextPopup's 1-4. </summary>
+        protected enum Keys { ec_next_page = 5, ec_prev_page = 6 }
+
         #region Attributes
 
         private CPopupClickArea clickNextPage;

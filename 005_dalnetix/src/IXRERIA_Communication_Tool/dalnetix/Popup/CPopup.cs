@@ -463,7 +463,7 @@ namespace dalnetix.UI.Popup
 
     /*-----------------------------------------------------------------------------------------*/
 
-    public class CColorPadPopup : CPopup, dalnetix.UI.Config.IUserSettings
+    public class CColorPadPopup : CPopup, IUserSettings
     {
         #region Members
 

@@ -1,11 +1,8 @@
 namespace dalnetix.UI.Popup
 {
-    public interface IPopupBase
+    public interface IPopupBase : dalnetix.IPopupBase
     {    
         void Hide();
-
-        void onKeyDown(int key, bool isPrimary);
-        void onKeyUp(int key, bool isPrimary);
 
     }
 }

@@ -1,4 +1,5 @@
 using dalnetix.UI.Util;
+using dalnetix.UI.Extension;
 
 using System;
 using System.Collections.Generic;

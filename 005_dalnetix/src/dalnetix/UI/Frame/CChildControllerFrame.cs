@@ -1,4 +1,3 @@
-using dalnetix.UI.Components;
 using dalnetix.UI.Extension;
 using dalnetix.UI.Panel;
 

@@ -1,4 +1,4 @@
-using dalnetix.UI.Components;
+using dalnetix.UI.Extension;
 
 using System;
 using System.Collections.Generic;

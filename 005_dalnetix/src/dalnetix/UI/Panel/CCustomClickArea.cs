@@ -4,7 +4,6 @@ using System.Windows.Controls;
 using System.Xml;
 using dalnetix.Data;
 using dalnetix.UI.Util;
-using hs_packet_framework;
 
 namespace dalnetix.UI.Panel {
     public class CCustomClickArea : CBaseClickArea {

@@ -3,7 +3,6 @@ using System.Windows;
 using System.Xml;
 using dalnetix.Data;
 using dalnetix.UI.Util;
-using hs_packet_framework;
 
 namespace dalnetix.UI.Panel {
     public class CCustomClickArea2 : CCustomClickArea {

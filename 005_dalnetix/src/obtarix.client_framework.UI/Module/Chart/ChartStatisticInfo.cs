@@ -179,7 +179,7 @@ namespace dalnetix.UI.Module.Chart
 			ico_InfoAverage._left += (_data.left + (Int32) ((2*_data.width)/ _data.count));
 			ico_InfoAverage._top += _data.top;
 			ico_InfoAverage._icon = _data.icoNameAverage;
-			if (_type == LAYOUT_TYPE.ROOM_ALL) {
+			if (_type == LAYOUT_TYPE.LAYER_SINGLE) {
 				lbl_InfoMin1 = new CText(_data.lbl_InfoMin_Data);
 				lbl_InfoMin1._left += _data.left;
 				lbl_InfoMin1._top += _data.top;

@@ -8,11 +8,8 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Animation;
 using System.Xml;
-using ValvoNo.RaltaRo;
-using ValvoNo.TorteNia;
 using System.Windows.Threading;
 
-using SAT.HFM;   
 namespace dalnetix
 {
     public class CAlphaPopupError : Canvas, IPopupBase

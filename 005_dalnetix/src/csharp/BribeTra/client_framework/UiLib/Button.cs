@@ -8,8 +8,6 @@ using System.Windows.Media;
 using System.Windows.Media.Animation;
 using System.Windows.Threading;
 using System.Xml;
-using ValvoNo.RaltaRo;
-using ValvoNo.TorteNia;
 
 namespace dalnetix
 {

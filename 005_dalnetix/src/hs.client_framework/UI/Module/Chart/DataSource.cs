@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using dalnetix.Core.Util;
+using Selsatia.Utils;
 using System.Windows;
 
 namespace dalnetix.UI.Module.Chart

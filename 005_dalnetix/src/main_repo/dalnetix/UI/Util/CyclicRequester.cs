@@ -1,12 +1,12 @@
 using System;
 using System.Threading;
 using System.Timers;
-using System.Windows.Controls;
 using System.Windows.Threading;
 using Timer = System.Timers.Timer;
 
 namespace dalnetix.UI.Util
 {
+    using System.Windows.Controls;
     public sealed class CyclicRequester<T> : IDisposable
     {
         private Panel owner;

@@ -1,10 +1,10 @@
 using System;
 using System.Xml;
 using dalnetix.UI.Extension;
-using System.Windows.Controls;
 
 namespace dalnetix.UI.Module
 {
+    using System.Windows.Controls;
     public sealed class CConfigButton : Canvas
     {
         private static Data defaultData;

@@ -1,5 +1,4 @@
-using Selsatia.EAeibClient;
-using Selsatia.Net;
+using dalnetix.Net.Util;
 using ICSharpCode.SharpZipLib.Zip;
 using System;
 using System.Collections.Generic;

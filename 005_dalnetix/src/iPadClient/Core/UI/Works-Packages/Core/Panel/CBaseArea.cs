@@ -1,7 +1,6 @@
 using System.Xml;
 
 using dalnetix.Data;
-using dalnetix.Effect;
 
 namespace dalnetix.UI.Panel
 {

@@ -3,7 +3,6 @@ using System.Windows.Input;
 using System.Xml;
 
 using dalnetix.Data;
-using dalnetix.Effect;
 
 namespace dalnetix.UI.Panel
 {
