@@ -179,20 +179,20 @@ namespace hs_client_quad_audio
                                 this.dataIcoRepeatOne = new CButtonData(reader);
                                 break;
                             case "ico_volume_down":
-                                this.dataIcoVolumeDown = new CButtonData(reader);
                                 attrValue = reader.GetAttribute("step");
                                 if (attrValue != null)
                                 {
                                     this.dataVolumeDownStep = Int32.Parse(attrValue);
                                 }
+                                this.dataIcoVolumeDown = new CButtonData(reader);
                                 break;
                             case "ico_volume_up":
-                                this.dataIcoVolumeUp = new CButtonData(reader);
                                 attrValue = reader.GetAttribute("step");
                                 if (attrValue != null)
                                 {
                                     this.dataVolumeUpStep = Int32.Parse(attrValue);
                                 }
+                                this.dataIcoVolumeUp = new CButtonData(reader);
                                 break;
                             case "ico_pos_slider_bg":
                                 this.dataIcoPositionSliderBg = new CIconVectorData(reader);

@@ -322,9 +322,9 @@ namespace hs_client_quad_diagramm
 
             for (int j = 0; j < 2; j++)
             {
-                if (unitTextData[j] != null)
+                if (unitTextData[axisKey] != null)
                     unitText[j] = CText.create(unitTextData[axisKey][j], baseCanvas);
-                if (factorTextData[j] != null)
+                if (factorTextData[axisKey] != null)
                     factorText[j] = CText.create(factorTextData[axisKey][j], baseCanvas);
             }
 
