@@ -55,7 +55,7 @@ namespace Quadconverter
             CConfig.readConfigData("");
             if (CLog.experteList == null)
             {
-                MessageBox.Show("transfer <version> <mode> <project file> [quad folder] [logs folder]", this.Text);
+                MessageBox.Show("Quadtransfer <version> <mode> <project file> [quad folder] [logs folder]", this.Text);
                 this.Close();
                 return;
             }
