@@ -19,4 +19,15 @@ public class ConfigLibTests
         Assert.Equal("#system.unknown", lng.Translate("#system.unknown"));
         File.Delete(file);
     }
+
+    [Fact]
+    public void Mutex_OfARunningCopyIsFoundByItsKey()
+    {
+        string key = CMutex.CreateKey(string.Empty, "QCSYSTEM-TEST");
+        Assert.False(CMutex.Exist(key));
+        Assert.True(CMutex.Create(key));
+        Assert.True(CMutex.Exist(key));
+        Assert.NotEqual(key, CMutex.CreateKey(string.Empty, "QCONFIG"));
+        CMutex.Free();
+    }
 }
