@@ -16,7 +16,6 @@ namespace dalnetix
         /// <summary> A text starting with '#' is a key for CTranslate while this is set. </summary>
         public bool shouldTranslate = true;
 
-        private Canvas myParent;
         private TextBlock myTextBlock;
         private TextBlock myShadowBlock;
         private string myText = "";
@@ -113,9 +112,8 @@ namespace dalnetix
 
         public void run(Canvas _parent)
         {
-            myParent = _parent;
-            if (myParent != null && Parent == null)
-                myParent.Children.Add(this);
+            if (_parent != null && Parent == null)
+                _parent.Children.Add(this);
         }
 
         public void clear()
@@ -123,7 +121,6 @@ namespace dalnetix
             Panel parent = Parent as Panel;
             if (parent != null)
                 parent.Children.Remove(this);
-            myParent = null;
         }
 
         public string _text
