@@ -112,6 +112,19 @@ public class ExtractorTests : IDisposable
     }
 
     [Fact]
+    public void WrongPasswordsThatPassZipCryptosCheckByte_StillGiveTheWrongPasswordCode()
+    {
+        // about one wrong password in 256 passes the one-byte check and fails later while inflating or parsing
+        for (int i = 0; i < 2000; i++)
+        {
+            Assert.Equal(6, HomeServerEts4XmlExtractor.Main(new[] { "G", knxproj, File_("g.xml"), "P-0002", "falsch" + i }));
+            Assert.Equal("6", Load(File_("g.xml")).SelectSingleNode("result/state").InnerText);
+            Assert.Equal(6, HomeServerEts4XmlExtractor.Main(new[] { "C", knxproj, File_("p.hsxml2"), File_("c.xml"), "P-0002", "falsch" + i }));
+            Assert.Equal("6", Load(File_("c.xml")).SelectSingleNode("result/state").InnerText);
+        }
+    }
+
+    [Fact]
     public void Convert_WritesTheHsxml2FileAndTheState()
     {
         Assert.Equal(0, HomeServerEts4XmlExtractor.Main(new[] { "C", knxproj, File_("p.hsxml2"), File_("result.xml"), "P-0001" }));

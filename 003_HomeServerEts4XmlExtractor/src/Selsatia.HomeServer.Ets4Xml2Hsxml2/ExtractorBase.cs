@@ -112,7 +112,7 @@ namespace Selsatia.HomeServer.Ets4Xml2Hsxml2
                 using (ZipFile protectedZip = new ZipFile(inner) { Password = password })
                     return ReadProjectFiles(protectedZip, string.Empty, project);
             }
-            catch (ZipException exc)
+            catch (Exception exc) when (exc is ZipException || project.Protected)
             {
                 Log("Cannot open " + project.Id + ": " + exc.Message);
                 return ErrorCode.WrongPassword;
