@@ -21,6 +21,7 @@ namespace Quadconverter
             this.lbLog = new ListBox();
             this.lbLog.Dock = DockStyle.Fill;
             this.lbLog.DrawMode = DrawMode.OwnerDrawFixed;
+            this.lbLog.ItemHeight = this.lbLog.Font.Height + 2; // Zeilen so hoch wie die Schrift; Mono zeichnet sie 2 px unter der Oberkante
             this.lbLog.DrawItem += lbLog_DrawItem;
             this.Controls.Add(this.lbLog);
         }
