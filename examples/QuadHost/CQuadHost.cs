@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Input;
 using System.Windows.Threading;
 using System.Xml;
 using dalnetix;
@@ -71,25 +70,6 @@ namespace QuadHost
             };
             tagTimer.Start();
 
-            // keys drive the jobs besides the tiles' own buttons
-            CAudioPlayer engine = CAudioPlayer.create();
-            window.KeyDown += (s, e) =>
-            {
-                switch (e.Key)
-                {
-                    case Key.Space: engine.togglePause(); break;                    // play / pause
-                    case Key.N: engine.playNext(); break;
-                    case Key.B: engine.playPrev(); break;
-                    case Key.Add: engine.stepVolume(5); break;
-                    case Key.Subtract: engine.stepVolume(-5); break;
-                    case Key.P: engine.setPosition(50); break;                      // position in %
-                    case Key.O: archiv.onLineClickCallback(0, 0); break;            // open the first folder
-                    case Key.Enter: archiv.onActionClickCallback(0, 0); break;      // play the first line (folder or song)
-                    case Key.Back: archiv.onLineClickCallback(0, -1); break;        // back
-                    case Key.Left: diagramm.onLeftClick(); break;                   // chart types
-                    case Key.Right: diagramm.onRightClick(); break;
-                }
-            };
             window.Closed += (s, e) =>
             {
                 foreach (IQuadContent p in plugins) { p.clear(); p.onHaltPlugin(); }
@@ -123,7 +103,7 @@ namespace QuadHost
                 double[] sum = new double[_blockCount], min = new double[_blockCount], max = new double[_blockCount];
                 for (int i = 0; i < _blockCount; i++)
                 {
-                    double value = 20 + 5 * Math.Sin((_start.AddMinutes(i * _blockSize).Ticks / TimeSpan.TicksPerHour + key) / 4.0);
+                    double value = 20 + 5 * Math.Sin(((double)_start.AddMinutes(i * _blockSize).Ticks / TimeSpan.TicksPerHour + key) / 4.0);
                     count[i] = 1;
                     sum[i] = value;
                     min[i] = value - 1;
