@@ -93,7 +93,7 @@ public class TransferTests : IDisposable
         Assert.Equal("T1", ((XmlElement)client.SelectSingleNode("project/devices/device[@id='100']")).GetAttribute("template"));
         Assert.NotNull(client.SelectSingleNode("project/devices/device/connect[@slot='st' and @tag='1004']"));
         Assert.NotNull(client.SelectSingleNode("project/device_groups/device_group[@id='F1']/device[@text='Licht Wohnen']"));
-        Assert.Equal(new[] { "Haus", "EG" }, client.SelectNodes("project/rooms/floor/@txt").Cast<XmlNode>().Select(n => n.Value));
+        Assert.NotNull(client.SelectSingleNode("project/rooms/floor[@txt='Haus']/floor[@txt='EG']/room[@id='10']"));
         Assert.NotNull(client.SelectSingleNode("project/mytouches/mytouch/btn/cmd[@type='5' and @op='toggle']"));
         Assert.Equal("300", ((XmlElement)client.SelectSingleNode("project/browsers")).GetAttribute("timeout"));
         Assert.Contains("project=\"P1_1.xml\"", Read("hsupload/quad/client/quad_plugin.xml"));
@@ -117,6 +117,39 @@ public class TransferTests : IDisposable
         XmlDocument log = Transfer();
         Assert.Equal("2", log.SelectSingleNode("transfer/state").InnerText);
         Assert.NotNull(log.SelectSingleNode("transfer/msgs/msg[@key='kfkotrans' and @itemtype='3' and @id='100']"));
+    }
+
+    [Fact]
+    public void Transfer_TemplateTextsAfterACommentAndTheFirstOfTwoSameNamedIconsAreKept()
+    {
+        Write(Quad, "templates/data/T1/language.xml", "<language><!-- T1 --><text key=\"#tpl.off\" default=\"Off\"/></language>");
+        Write(Quad, "templates/data/T1/design_1/template.xml", "<template/>");
+        using (ZipOutputStream zip = new ZipOutputStream(File.Create(Path.Combine(Quad, "templates/data/T1/design_1/icons.zip"))))
+        {
+            zip.PutNextEntry(new ZipEntry("btn_light.xaml"));
+            zip.Write(new byte[] { 1 }, 0, 1);
+        }
+        XmlDocument log = Transfer();
+        Assert.Equal("0", log.SelectSingleNode("transfer/state").InnerText);
+        Assert.Contains("#tpl.off", Read("hsupload/quad/client/client_language.xml"));
+        using (ZipFile zip = new ZipFile(Path.Combine(Project, "hsupload/quad/client/design_1/client_icons.zip")))
+        {
+            Assert.Equal(2, zip.Count);
+            Assert.Equal(3, zip.GetEntry("btn_light.xaml").Size);
+        }
+    }
+
+    [Fact]
+    public void Transfer_AllowsExactlyTheMaximumOfTimers()
+    {
+        string timers = string.Concat(Enumerable.Range(1, 199).Select(i => "<device id=\"" + (300 + i) + "\" caption=\"T\" tpl=\"T1\" has_timer=\"1\" timer_id=\"" + (10 + i)
+            + "\"><slot id=\"sw\" value=\"1003\"/><slot id=\"st\" value=\"1004\"/></device>"));
+        Write(Project, "quadconfig/project.xml", Read("quadconfig/project.xml").Replace("</devices>", timers + "<device id=\"600\" caption=\"Ohne\" tpl=\"T1\"/></devices>"));
+        XmlDocument log = Transfer();
+        Assert.DoesNotContain("kfmaxtimers", Keys(log));
+        Assert.Equal(200, Read("quadconfig/transfer/timer.txt").Split('\n').Count(l => l.StartsWith("8115|")));
+        Write(Project, "quadconfig/project.xml", Read("quadconfig/project.xml").Replace("<device id=\"600\" caption=\"Ohne\" tpl=\"T1\"/>", "<device id=\"600\" caption=\"Mit\" tpl=\"T1\" has_timer=\"1\" timer_id=\"600\"/>"));
+        Assert.Contains("kfmaxtimers", Keys(Transfer()));
     }
 
     [Fact]

@@ -105,20 +105,19 @@ namespace Quadconverter
                                     SequencesToUsergroups[_functionDevice.device.tplToslotIDs[key]] = _functionDevice.usergrps;
                                 }
                             }
+                        }
 
-                            //add timers from function
-                            if (_functionDevice.device.has_timer)
+                        //add timers from function
+                        if (_functionDevice.device.has_timer)
+                        {
+                            if (timerToUsergroups.ContainsKey(_functionDevice.device.timer_id))
                             {
-                                if (timerToUsergroups.ContainsKey(_functionDevice.device.timer_id))
-                                {
-                                    timerToUsergroups[_functionDevice.device.timer_id] = timerToUsergroups[_functionDevice.device.timer_id] | _functionDevice.usergrps;
-                                }
-                                else
-                                {
-                                    timerToUsergroups[_functionDevice.device.timer_id] = _functionDevice.usergrps;
-                                }
+                                timerToUsergroups[_functionDevice.device.timer_id] = timerToUsergroups[_functionDevice.device.timer_id] | _functionDevice.usergrps;
                             }
-
+                            else
+                            {
+                                timerToUsergroups[_functionDevice.device.timer_id] = _functionDevice.usergrps;
+                            }
                         }
                     }
                 }

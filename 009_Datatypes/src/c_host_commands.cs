@@ -334,20 +334,20 @@ namespace Quadconverter.OutputFiles
                     lines.Add(string.Join("|", new string[]
                 {
                     "\"favorites/usergroup_" + user.usergrp.ToString() + ".xml\"",
-                    ((ulong)Math.Pow(2, user.usergrp) >> 1).ToString(),
-                    ((ulong)Math.Pow(2, user.usergrp) >> 1).ToString()
+                    ((ulong)Math.Pow(2, user.usergrp - 1.0)).ToString(),
+                    ((ulong)Math.Pow(2, user.usergrp - 1.0)).ToString()
                 }));
                     lines.Add(string.Join("|", new string[]
                 {
                     "\"settings/usergroup_" + user.usergrp.ToString() + ".xml\"",
-                    ((ulong)Math.Pow(2, user.usergrp) >> 1).ToString(),
-                    ((ulong)Math.Pow(2, user.usergrp) >> 1).ToString()
+                    ((ulong)Math.Pow(2, user.usergrp - 1.0)).ToString(),
+                    ((ulong)Math.Pow(2, user.usergrp - 1.0)).ToString()
                 }));
                     lines.Add(string.Join("|", new string[]
                 {
                     "\"urls/usergroup_" + user.usergrp.ToString() + ".xml\"",
-                    ((ulong)Math.Pow(2, user.usergrp) >> 1).ToString(),
-                    ((ulong)Math.Pow(2, user.usergrp) >> 1).ToString()
+                    ((ulong)Math.Pow(2, user.usergrp - 1.0)).ToString(),
+                    ((ulong)Math.Pow(2, user.usergrp - 1.0)).ToString()
                 }));
                     usergroups.Add(user.usergrp);
                 }
@@ -369,7 +369,7 @@ namespace Quadconverter.OutputFiles
         {
             ulong usergrps = 0;
             foreach (CUser user in _users)
-                usergrps |= ((ulong)Math.Pow(2, user.usergrp) >> 1);
+                usergrps |= ((ulong)Math.Pow(2, user.usergrp - 1.0));
 
             List<string> lines = new List<string>();
 

@@ -100,7 +100,7 @@ namespace Quadconverter.OutputFiles
                         }
                     }
                 }
-                else if (timer >= TIMER_MAX)
+                else if (device.has_timer)
                 {
                     CLog.logError("Maximum an Zeitschaltuhren überschritten.", CLog.Errortype.fatal, "kfmaxtimers", CLog.Itemtype.timer, 0);
                 }

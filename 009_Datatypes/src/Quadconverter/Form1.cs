@@ -31,9 +31,10 @@ namespace Quadconverter
         /// </summary>
         public void writeStr(string _msg, int _type)
         {
-            if (this.InvokeRequired)
+            if (this.InvokeRequired || !this.IsHandleCreated)
             {
-                this.BeginInvoke(new Action<string, int>(writeStr), _msg, _type);
+                try { this.BeginInvoke(new Action<string, int>(writeStr), _msg, _type); }
+                catch (InvalidOperationException) { } // Fenster schon geschlossen: die Zeile steht nur noch in den Logdateien
                 return;
             }
             this.lbLog.Items.Add(new object[] { _msg, _type });
@@ -63,7 +64,8 @@ namespace Quadconverter
             new Thread(() =>
             {
                 transfer();
-                this.BeginInvoke(new Action(this.Close));
+                try { this.BeginInvoke(new Action(this.Close)); }
+                catch (InvalidOperationException) { } // vom Benutzer schon geschlossen
             }).Start();
         }
 

@@ -75,7 +75,12 @@ namespace Quadconverter
                     {
                         items[zeOrg.Name] = f1;
                     }
+                    else
+                    {
+                        CLog.logInfo("DUPLICATE '" + zeOrg.Name + "' in '" + f1 + "', kept from '" + items[zeOrg.Name] + "'");
+                    }
                 }
+                zf.Close();
             }
         }
 
@@ -100,6 +105,8 @@ namespace Quadconverter
                     ICSharpCode.SharpZipLib.Zip.ZipEntry ze;
                     while ((ze = z.GetNextEntry()) != null)
                     {
+                        if (ret.Contains(ze.Name))
+                            continue;
                         ret.Add(ze.Name);
 
                         zipOutput.PutNextEntry(new ICSharpCode.SharpZipLib.Zip.ZipEntry(ze.Name));

@@ -131,8 +131,8 @@ namespace Quadconverter.OutputFiles
 
             if (File.Exists(path))
             {
-                XmlReader reader = XmlReader.Create(path);
-
+                using (XmlReader reader = XmlReader.Create(path))
+                {
                 reader.MoveToContent();
                 if (!reader.IsEmptyElement)
                 {
@@ -279,6 +279,7 @@ namespace Quadconverter.OutputFiles
                             }
                         }
                     }
+                }
                 }
             }
         }

@@ -165,7 +165,7 @@ namespace Quadconverter.OutputFiles
                         xd.XmlResolver = null;
                         xd.Load(fn);
                         XmlElement root = xd.DocumentElement;
-                        foreach (XmlElement xe in root.ChildNodes)
+                        foreach (XmlElement xe in root.SelectNodes("*"))
                         {
                             try
                             {
@@ -564,6 +564,8 @@ namespace Quadconverter.OutputFiles
                 {
                     foreach (CFunctionDevice fd in f.functiondevices)
                     {
+                        if (fd.device == null)
+                            continue;
                         xwr.WriteStartElement("device");
                         xwr.WriteAttributeString("id", fd.device.id.ToString());
                         xwr.WriteAttributeString("text", fd.caption);
@@ -815,7 +817,6 @@ namespace Quadconverter.OutputFiles
             _xmlwr.WriteStartElement("floor");
             _xmlwr.WriteAttributeString("txt", _floor.text);
             _xmlwr.WriteAttributeString("group", _floor.usergroup.ToString());
-            _xmlwr.WriteEndElement();
             foreach (CFloor childFloor in _floor.childFloors)
             {
                 CClient.write_project_xml_floors(childFloor, _xmlwr);
@@ -829,6 +830,7 @@ namespace Quadconverter.OutputFiles
                 _xmlwr.WriteAttributeString("device_group", room.id.ToString());
                 _xmlwr.WriteEndElement();
             }
+            _xmlwr.WriteEndElement();
         }
 
         // const values
