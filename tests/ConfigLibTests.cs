@@ -29,5 +29,27 @@ public class ConfigLibTests
         Assert.True(CMutex.Exist(key));
         Assert.NotEqual(key, CMutex.CreateKey(string.Empty, "QCONFIG"));
         CMutex.Free();
+        Assert.True(OtherThreadTakes(key));   // released whole
+
+        using (var held = new System.Threading.ManualResetEvent(false))
+        using (var done = new System.Threading.ManualResetEvent(false))
+        {
+            var holder = new System.Threading.Thread(() => { var m = new System.Threading.Mutex(true, key); held.Set(); done.WaitOne(); m.ReleaseMutex(); });
+            holder.Start();
+            held.WaitOne();
+            Assert.False(CMutex.Create(key));
+            CMutex.Free();   // nothing of its own to release
+            done.Set();
+            holder.Join();
+        }
+    }
+
+    private static bool OtherThreadTakes(string key)
+    {
+        bool taken = false;
+        var t = new System.Threading.Thread(() => { using (var m = new System.Threading.Mutex(false, key)) { taken = m.WaitOne(0); if (taken) m.ReleaseMutex(); } });
+        t.Start();
+        t.Join();
+        return taken;
     }
 }

@@ -85,7 +85,7 @@ public class ConfigSystemTests : IDisposable
     {
         return Package("tpl_blind.hst",
             "version.xml", "<template><header><id>tpl_blind</id><version>1.0</version><name>#t.name</name></header></template>",
-            "interface.xml", "<template has_timer=\"true\"><slot id=\"pos\" type=\"percent\"/><parameter id=\"speed\" type=\"integer\" min=\"0\" max=\"10\"/><subtemplate text=\"#t.name\"/></template>",
+            "interface.xml", "<template has_timer=\"true\"><slot id=\"pos\" type=\"percent\"/><parameter id=\"speed\" type=\"integer\" min=\"0\" max=\"10\"><dependency id=\"pos\"/></parameter><subtemplate text=\"#t.name\"/></template>",
             "config_lang.xml", Lang, "conversions.xml", "<conversions/>", "menu/1000-2000.hsm", File.ReadAllBytes(MenuImages("1000-2000", "None")));
     }
 
@@ -134,6 +134,23 @@ public class ConfigSystemTests : IDisposable
             Assert.Contains("broken is no valid package.", File.ReadAllText(Path.Combine(expert, "error_qcsys.log")));
         }
         finally { window.Kill(); }
+
+        // without expertPath the Experte's folder is the base path's last segment: the logs go to its ApplicationData folder
+        string experte = Path.Combine(root, "HS+FS Experte 4.10"), appData = Path.Combine(root, "appdata");
+        Directory.CreateDirectory(Path.Combine(experte, "plugins", "data", "broken"));
+        Directory.CreateDirectory(Path.Combine(appData, "HS+FS Experte 4.10"));
+        var start = new ProcessStartInfo("mono", "\"" + ConfigSystemExe + "\" 4711 \"" + experte + "\"") { UseShellExecute = false };
+        start.EnvironmentVariables["XDG_CONFIG_HOME"] = appData;
+        window = Process.Start(start);
+        try
+        {
+            string log = Path.Combine(appData, "HS+FS Experte 4.10", "error_qcsys.log");
+            for (int i = 0; i < 300 && !File.Exists(log) && !window.HasExited; i++)
+                System.Threading.Thread.Sleep(100);
+            Assert.False(window.HasExited);
+            Assert.Contains("broken ist kein gültiges Paket.", File.ReadAllText(log));   // no config.xml there: German
+        }
+        finally { if (!window.HasExited) window.Kill(); }
     }
 
     [Fact]
@@ -188,7 +205,7 @@ public class ConfigSystemTests : IDisposable
         Assert.Equal("1000-2000", result.Keys.OfType<CMenuImagePackage>().Single().InternalID);
         Assert.True(tpl.HasTimer);
         Assert.Equal("pos", tpl.Slots.Single().ID);
-        Assert.Single(tpl.Parameters);
+        Assert.True(tpl.Parameters.Single().dependencyList.Single().by);   // visible_on missing: shown
         Assert.Single(tpl.SubTemplates);
         Assert.True(File.Exists(Path.Combine(CConfig.TemplatePath, "transform", "tpl_blind_conversions.xml")));
 
@@ -221,6 +238,21 @@ public class ConfigSystemTests : IDisposable
         Assert.Empty(Entries(Path.Combine(client, "design_1", "icons.zip")));
         Assert.Empty(Entries(Path.Combine(client, "design_0", "icons.48.zip")));
         Assert.False(Directory.Exists(Path.Combine(client, "data", "1234-5678")));
+    }
+
+    [Fact]
+    public void MenuImages_AMissingIconArchiveIsCreated_DeleteKeepsTheImagesOfALongerId()
+    {
+        File.Delete(Path.Combine(CConfig.ClientPath, "design_2", "icons.zip"));
+        bool[] state;
+        CBasePlugIn mip = CPlugInManager.MenuImages.ImportPackage(MenuImages("1234-5678", "None"), out state);
+        CPlugInManager.MenuImages.ImportPackage(MenuImages("1234-56789", "None"), out state);
+        Assert.Equal(new[] { "1234-5678_lamp.xaml", "1234-56789_lamp.xaml" }, Entries(Path.Combine(CConfig.ClientPath, "design_2", "icons.zip")));
+
+        Answer(DialogResult.OK);
+        Assert.True(CPlugInManager.MenuImages.Delete(mip));
+        Assert.Equal(new[] { "1234-56789_lamp.xaml" }, Entries(Path.Combine(CConfig.ClientPath, "design_1", "icons.zip")));
+        Assert.Equal(new[] { "1234-56789_lamp.png" }, Directory.GetFiles(Path.Combine(CConfig.ClientPath, "preview", "en", "menu")).Select(Path.GetFileName));
     }
 
     [Fact]
@@ -260,5 +292,6 @@ public class ConfigSystemTests : IDisposable
         Assert.Null(CPlugInManager.PlugIns.ImportPackage(Package("empty.hsp", "interface.xml", "<plugin/>"), out state));
         Assert.Equal(new[] { false, false }, state);
         Assert.Single(CPlugInManager.PlugIns.Items);
+        Assert.Empty(CPlugInManager.Templates.ImportTemplate(Package("bad.hst", "interface.xml", "<template/>"), out state));
     }
 }

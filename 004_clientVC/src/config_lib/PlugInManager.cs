@@ -417,11 +417,13 @@ namespace de.welvavia.config_lib
                 {
                     case ".hsm":
                         plugin = _MenuImages.ImportPackage(importFile, out state);
-                        result.Add(plugin, state);
+                        if (plugin != null)
+                            result.Add(plugin, state);
                         break;
                     case ".hsp":
                         plugin = _PlugIns.ImportPackage(importFile, out state);
-                        result.Add(plugin, state);
+                        if (plugin != null)
+                            result.Add(plugin, state);
                         break;
                     case ".hst":
                         IDictionary<CBasePlugIn, bool[]> tmplImport = _Templates.ImportTemplate(importFile, out state);
@@ -510,7 +512,8 @@ namespace de.welvavia.config_lib
         {
             IDictionary<CBasePlugIn, bool[]> result = ImportContainedPackages(package, ".hsm");
             CBasePlugIn plug = this.ImportPackage(package, out state);
-            result.Add(plug, state);
+            if (plug != null)
+                result.Add(plug, state);
             return result;
         }
 		private IDictionary<CBasePlugIn, bool[]> ImportContainedPackages(string package, string type)
@@ -534,7 +537,8 @@ namespace de.welvavia.config_lib
 
                     zip.ExtractZip(package, extract, entry.Name);
                     CBasePlugIn plug2 = CPlugInManager.MenuImages.ImportPackage(Path.Combine(extract, entry.Name), out state);
-                    result.Add(plug2, state);
+                    if (plug2 != null)
+                        result.Add(plug2, state);
                 }
 			}
             return result;
@@ -667,7 +671,8 @@ namespace de.welvavia.config_lib
                     string[] previews = Directory.GetFiles(dir, package.InternalID + "*.png");
                     foreach (string preview in previews)
                     {
-                        File.Delete(preview);
+                        if (Regex.IsMatch(Path.GetFileName(preview), "^" + Regex.Escape(package.InternalID) + @"\D"))   // nicht die Bilder einer längeren ID
+                            File.Delete(preview);
                     }
                 }
             }
@@ -703,7 +708,7 @@ namespace de.welvavia.config_lib
                     zf.BeginUpdate();
                     foreach (ZipEntry item in zf)
                     {
-                        if (item.IsFile && item.Name.StartsWith(key))
+                        if (item.IsFile && Regex.IsMatch(item.Name, "^" + Regex.Escape(key) + @"(\D|$)"))   // nicht die Einträge einer längeren ID
                         {
                             zf.Delete(item);
                         }

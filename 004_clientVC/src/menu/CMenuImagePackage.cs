@@ -235,7 +235,7 @@ namespace de.welvavia.config_lib
 		}
 		
 		/// <summary>
-		/// Ensure that the design_0 directory exists
+		/// Ensure that the design directory (design_0 or any other) and the archive exist
 		/// </summary>
 		/// <param name="dir">path to design directory</param>
 		/// <param name="archiveName">name of the archive to check</param>
@@ -267,6 +267,7 @@ namespace de.welvavia.config_lib
 		{
 			foreach (string archive in archives.Keys)
 			{
+				CheckDesignZero(Path.GetDirectoryName(archive), Path.GetFileName(archive));
 				using (ZipFile zip = new ZipFile(archive))
 				{
 					zip.BeginUpdate();

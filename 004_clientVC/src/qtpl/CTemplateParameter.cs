@@ -102,7 +102,8 @@ namespace de.welvavia.config_lib
                             if (string.IsNullOrEmpty(on_sel))
                             {
                                 Boolean on = true;
-                                Boolean.TryParse(on_now, out on);
+                                if (!Boolean.TryParse(on_now, out on))
+                                    on = true;
                                 String id = _xml.GetAttribute("id");
                                 if (!string.IsNullOrEmpty(id))
                                 {

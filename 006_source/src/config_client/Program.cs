@@ -51,7 +51,8 @@ namespace de.welvavia.config_system
             } else if (basePath.IndexOf(expertName) >= 0) {
                 
                 expertFolder = basePath.Substring(basePath.IndexOf(expertName));
-                expertFolder = expertFolder.Substring(0, expertFolder.IndexOf('\\'));
+                if (expertFolder.IndexOf('\\') >= 0)
+                    expertFolder = expertFolder.Substring(0, expertFolder.IndexOf('\\'));
                 
                 expertPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), expertFolder);
                 

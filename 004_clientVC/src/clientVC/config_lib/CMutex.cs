@@ -39,12 +39,14 @@ namespace de.welvavia.config_lib
 			bool createdNew = false;
 			try
 			{
-				_mutex = new Mutex(true, _key, out createdNew);
+				_mutex = new Mutex(false, _key, out createdNew);
 				if (createdNew)
 				{
 					_mutex.WaitOne();
 					return true;
 				}
+				_mutex.Close();
+				_mutex = null;
 			}
 			catch (Exception e)
 			{

@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Diagnostics;
 using System.Threading;
@@ -55,12 +56,12 @@ namespace de.welvavia.config_lib
             {
                 Process converter = new Process();
                 converter.StartInfo.FileName = converterName;
-                converter.StartInfo.Arguments = configuration + " " + sourceDirectory + " " + targetDirectory;
+                converter.StartInfo.Arguments = "\"" + configuration + "\" \"" + sourceDirectory + "\" \"" + targetDirectory + "\"";
                 converter.Start();
                 converter.PriorityClass = ProcessPriorityClass.AboveNormal;
                 converter.WaitForExit();
             }
-            catch (IOException ex)
+            catch (Exception ex)
             {
                 CLog.Error.Log(this.GetType().FullName, ex);
             }
