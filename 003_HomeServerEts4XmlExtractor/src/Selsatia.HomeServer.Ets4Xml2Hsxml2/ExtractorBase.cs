@@ -5,6 +5,7 @@ using System.IO;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Xml;
+using ICSharpCode.SharpZipLib;
 using ICSharpCode.SharpZipLib.Zip;
 
 namespace Selsatia.HomeServer.Ets4Xml2Hsxml2
@@ -112,12 +113,12 @@ namespace Selsatia.HomeServer.Ets4Xml2Hsxml2
                 using (ZipFile protectedZip = new ZipFile(inner) { Password = password })
                     return ReadProjectFiles(protectedZip, string.Empty, project);
             }
-            catch (Exception exc) when (exc is ZipException || project.Protected)
+            catch (Exception exc) when (project.Protected)
             {
                 Log("Cannot open " + project.Id + ": " + exc.Message);
                 return ErrorCode.WrongPassword;
             }
-            catch (XmlException exc)
+            catch (Exception exc) when (exc is XmlException || exc is SharpZipBaseException)   // ZipException and the inflater's errors
             {
                 Log("Cannot read " + project.Id + ": " + exc.Message);
                 return ErrorCode.InvalidProjectFile;
