@@ -518,9 +518,12 @@ namespace hs_client_quad_audio
                 myMediaElement.Stop();
                 playDirNext = true;
 
-                setPlayState(true);
+                bool stop = (nextByPlayer == 2) && (repeatState == 0); // Liste zu Ende, Wiederholung aus: erstes Lied laden, nicht spielen
+                nextByPlayer = 0;
+                setPlayState(!stop);
                 myMediaElement.Source = new System.Uri(_uri);
-                myMediaElement.Play();
+                if (!stop)
+                    myMediaElement.Play();
             }
             catch (Exception e) { CLog.logError(e.Message); }
         }

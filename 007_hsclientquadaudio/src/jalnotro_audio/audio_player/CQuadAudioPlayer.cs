@@ -461,7 +461,7 @@ namespace hs_client_quad_audio
         }
         public void onClickVolumeDown()
         {
-            audioPlayer.stepVolume(dataVolumeDownStep);
+            audioPlayer.stepVolume(-Math.Abs(dataVolumeDownStep)); // leiser, ob der Schritt mit oder ohne Vorzeichen steht
         }
         public void onClickVolumeUp()
         {

@@ -397,7 +397,9 @@ namespace hs_client_quad_diagramm
         }
       finally
         {
-        reloadTimer.Start();
+        Timer timer = reloadTimer; // clear() oder onHaltPlugin() können das Feld inzwischen geleert haben
+        if (timer != null)
+          timer.Start();
         }
       }
     //------------------------------------------------------

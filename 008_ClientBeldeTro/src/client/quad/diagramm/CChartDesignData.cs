@@ -628,8 +628,8 @@ namespace hs_client_quad_diagramm
                     }
                 }
 
-                if ((this.factorText[_axis] != null) && (valFaktor > 1.0))
-                    this.factorText[_axis]._text = "x " + valFaktor.ToString("#0");
+                if (this.factorText[_axis] != null)
+                    this.factorText[_axis]._text = (valFaktor > 1.0) ? "x " + valFaktor.ToString("#0") : "";
 
                 if (this.unitText[_axis] != null)
                     this.unitText[_axis]._text = this.myChartScale[_axis]._unit;
@@ -791,8 +791,6 @@ namespace hs_client_quad_diagramm
                                 else
                                     archDataValue[i][j] = 0.0;
                             }
-
-                            break;
                         }
                     }
                 }

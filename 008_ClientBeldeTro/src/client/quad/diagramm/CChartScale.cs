@@ -36,10 +36,10 @@ namespace hs_client_quad_diagramm
         {
             string s = _xml.GetAttribute("min");
             if ((s != null) && (s.Length > 0))
-                myMin = double.Parse(s);
+                myMin = double.Parse(s, System.Globalization.CultureInfo.InvariantCulture);
             s = _xml.GetAttribute("max");
             if ((s != null) && (s.Length > 0))
-                myMax = double.Parse(s);
+                myMax = double.Parse(s, System.Globalization.CultureInfo.InvariantCulture);
             s = _xml.GetAttribute("prec");
             if ((s != null) && (s.Length > 0))
                 myPrec = Int32.Parse(s);
