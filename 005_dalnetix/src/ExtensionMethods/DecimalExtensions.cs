@@ -61,7 +61,9 @@ namespace dalnetix.Core.Extension
 				case SpeedUnit.KilometerPerHour:
 					return @double.ToMeterPerSecond().ToBeaufort();
 				case SpeedUnit.MilesPerHour:
+					return (@double / 0.621371).ToMeterPerSecond().ToBeaufort();
 				case SpeedUnit.Knots:
+					return (@double / 0.539957).ToMeterPerSecond().ToBeaufort();
 				default:
 					return @double.ToBeaufort();
 			}

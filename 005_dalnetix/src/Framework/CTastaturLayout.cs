@@ -16,7 +16,10 @@ namespace dalnetix {
 		internal void load(XmlReader xml) {
 			try {
 				if(!xml.IsEmptyElement) {
+					string nName = xml.Name;
 					while( xml.Read() ) {
+						if((xml.NodeType == XmlNodeType.EndElement) &&(xml.Name == nName))
+							break;
 						if(xml.NodeType == XmlNodeType.Element) {
 							switch(xml.Name) {
 								case "page" :

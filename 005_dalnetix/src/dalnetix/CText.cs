@@ -51,6 +51,7 @@ namespace dalnetix
             {
                 if (_data != null)
                 {
+                    text = _data.myText; // before the values that may not parse
                     myLeft = toInt(_data.myLeft);
                     myTop = toInt(_data.myTop);
                     myWidth = toInt(_data.myWidth);
@@ -74,7 +75,6 @@ namespace dalnetix
                         myShadowX = int.Parse(_data.myShadowX);
                     if (_data.myShadowY != null)
                         myShadowY = int.Parse(_data.myShadowY);
-                    text = _data.myText;
                 }
             }
             catch (Exception e)

@@ -140,28 +140,22 @@ namespace dalnetix
 
                     myType = _type;
 
+                    double marginX = myShapeMargin, marginY = myShapeMargin;
                     if (myType == SHAPE_TYPE.CIRCLE)
                     {
+                        // the longer side takes half the difference as extra margin
                         double delta = _parent.Width - _parent.Height;
-                        if (delta != 0)
-                        {
-                            if (delta > 0) myShape.Width -= delta;
-                            else
-                            {
-                                myShape.Height -= delta;
-                                delta *= -1;
-                            }
-                            myShapeMargin += (delta / 2);
-                        }
+                        if (delta > 0) marginX += delta / 2;
+                        else marginY -= delta / 2;
                     }
-                    myShape.Width = _parent.Width - (2 * myShapeMargin);
-                    myShape.Height = _parent.Height - (2 * myShapeMargin);
+                    myShape.Width = _parent.Width - (2 * marginX);
+                    myShape.Height = _parent.Height - (2 * marginY);
 
                     myShape.SetValue(Canvas.LeftProperty, 0.0);
                     myShape.SetValue(Canvas.TopProperty, 0.0);
 
                     myShape.StrokeThickness = myShapeThickness;
-                    myShape.Margin = new System.Windows.Thickness(myShapeMargin, myShapeMargin, myShapeMargin, myShapeMargin);
+                    myShape.Margin = new System.Windows.Thickness(marginX, marginY, marginX, marginY);
                     myShape.Stroke = myShapeColor;
                     if (myFillShape)
                     {

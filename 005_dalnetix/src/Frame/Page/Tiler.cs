@@ -44,7 +44,11 @@ namespace dalnetix.UI.Panel
             public Configuration(Design design, int top, string logo)
             {
                 Design = design;
+                columns = Design.Get<Columns>().AsInteger;
+                rows = Design.Get<Rows>().AsInteger;
                 this.top = top;
+                if (Tiler<CFrame>.data != null)
+                    height = Tiler<CFrame>.data.Height;
                 Logo = logo;
             }
 
@@ -297,7 +301,7 @@ namespace dalnetix.UI.Panel
                     navigator.Reset(frames.Count);
                 }
 
-                if (DesignData.BrandData != null && !string.IsNullOrEmpty(logo))
+                if (DesignData.BrandData != null && !string.IsNullOrEmpty(logo) && navigator != null)
                 {
                     brand = new CIconVector(DesignData.BrandData);
                     brand.run(navigator);

@@ -80,10 +80,17 @@ namespace dalnetix.UI.Popup
             if (xml.HasAttributes)
                 int.TryParse(xml.GetAttribute("id"), out ID);
 
+            if (xml.IsEmptyElement)
+                return;
+
             while (xml.Read()) 
             {
                 switch (xml.NodeType) 
                 {
+                    case XmlNodeType.EndElement:
+                        if (xml.Name == "set")
+                            return;
+                        break;
 
                     case XmlNodeType.Element:
 

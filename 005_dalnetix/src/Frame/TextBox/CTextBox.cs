@@ -118,9 +118,12 @@ namespace dalnetix.UI.Panel
                     FontID = id;
 
                     if (!double.TryParse(xml.GetAttribute("size"), out fontSize))
-                        fontSize = 10d;
+                        fontSize = (id > 0) ? 0d : 10d;
 
                     FontSize = fontSize;
+
+                    bool editable;
+                    Editable = bool.TryParse(xml.GetAttribute("editable"), out editable) && editable;
 
                     TextAlignment = this.TextAlignment.Parse<TextAlignment>(xml.GetAttribute("alignment"));
                 }

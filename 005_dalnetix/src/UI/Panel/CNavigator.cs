@@ -135,6 +135,8 @@ namespace dalnetix.UI.Panel
             set
             {
                 actionButtonAvailable = value;
+                if (actionButton == null)
+                    return;
                 actionButton._active = value;
                 actionButton._text = value ? data.ActionButtonData.textData.myText : null;
             }
@@ -291,10 +293,12 @@ namespace dalnetix.UI.Panel
 
         private void EnableButtons()
         {
-            prevLineButton._active = (itemCount > slotCount) && (position >= stepWidth);
-            prevPageButton._active = prevLineButton._active;
-            nextLineButton._active = (itemCount > slotCount) && (position < itemCount - slotCount + itemCount % stepWidth);
-            nextPageButton._active = nextLineButton._active;
+            bool prev = (itemCount > slotCount) && (position >= stepWidth);
+            bool next = (itemCount > slotCount) && (position < itemCount - slotCount + itemCount % stepWidth);
+            if (prevLineButton != null) prevLineButton._active = prev;
+            if (prevPageButton != null) prevPageButton._active = prev;
+            if (nextLineButton != null) nextLineButton._active = next;
+            if (nextPageButton != null) nextPageButton._active = next;
         }
 
         #region Events

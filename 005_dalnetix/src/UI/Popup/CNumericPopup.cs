@@ -79,7 +79,7 @@ namespace dalnetix.UI.Popup
             {
                 get
                 {
-                    if (literal.Length <= 0)
+                    if (literal.Length <= 0 || Literal == "-")
                         return double.NaN;
                     return double.Parse(Literal, numberFormatInfo);
                 }
@@ -341,6 +341,9 @@ namespace dalnetix.UI.Popup
                     else
                         literal.Insert(0, '-');
                 }
+
+                if (onChange != null)
+                    onChange(IsEmpty);
             }
 
             public void Format()

@@ -78,7 +78,7 @@ namespace dalnetix.UI.Popup
                 if (RadioMode == true)
                 {
                     selectedItem = Array.Find(Items, bySelection);
-                    ClickOkay._secState = (selectedItem == null);
+                    ClickOkay._secState = SelectionMandatory && (selectedItem == null);
 
                     //Deselect non-selected items
                     foreach (I item in Items)
@@ -104,7 +104,7 @@ namespace dalnetix.UI.Popup
                 if ((RadioMode == true) && (items != null))
                 {
                     selectedItem = Array.Find(Items, bySelection);
-                    ClickOkay._secState = (selectedItem == null);
+                    ClickOkay._secState = SelectionMandatory && (selectedItem == null);
                 }
                 View();
             }

@@ -158,8 +158,8 @@ namespace dalnetix
             {
                 CPopupClickArea _item = new CPopupClickArea(_base, _data);
                 _item._key = _key;
-                _item._text = _text;
                 _item.run(_parent);
+                _item._text = _text;
 
                 return _item;
             }

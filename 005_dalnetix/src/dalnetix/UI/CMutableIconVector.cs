@@ -190,6 +190,7 @@ namespace dalnetix.UI
 
 		private void SetRotation(float angle)
 		{
+			rotation.BeginAnimation(RotateTransform.AngleProperty, null); // a held animation would cover the local value
 			rotation.Angle = angle;
 		}
 

@@ -92,19 +92,19 @@ namespace dalnetix.UI
             {
                 if (_data.myLeft != null)
                 {
-                    myLeft = int.Parse(_data.myLeft);
+                    int.TryParse(_data.myLeft, out myLeft);
                 }
                 if (_data.myTop != null)
                 {
-                    myTop = int.Parse(_data.myTop);
+                    int.TryParse(_data.myTop, out myTop);
                 }
                 if (_data.myWidth != null)
                 {
-                    myWidth = int.Parse(_data.myWidth);
+                    int.TryParse(_data.myWidth, out myWidth);
                 }
                 if (_data.myHeight != null)
                 {
-                    myHeight = int.Parse(_data.myHeight);
+                    int.TryParse(_data.myHeight, out myHeight);
                 }
             }
             catch (Exception e)

@@ -544,6 +544,11 @@ namespace dalnetix.UI.Popup
             {
                 data = new CColorPadPopup.Data( xml );
             }
+
+            if (CPopup.data == null)
+            {
+                CPopup.data = data;
+            }
         }
 
         #endregion
@@ -837,6 +842,11 @@ namespace dalnetix.UI.Popup
 			if (data == null)
 			{
 				data = new Data( xml );
+			}
+
+			if (CPopup.data == null)
+			{
+				CPopup.data = data;
 			}
 		}
 

@@ -255,7 +255,8 @@ namespace dalnetix
 
 				if (dataList != null)
 				{
-					scrollBar.calcSize(rowList.Count, dataList.Count);
+					if (scrollBar != null)
+						scrollBar.calcSize(rowList.Count, dataList.Count);
 					scrollTo();
 				}
 			}
@@ -397,7 +398,8 @@ namespace dalnetix
 				if (btnTreeBack != null)
 					btnTreeBack._active = canBack;
 
-				scrollBar._pos = dataTopPos;
+				if (scrollBar != null)
+					scrollBar._pos = dataTopPos;
 			}
 			catch (Exception e)
 			{

@@ -284,7 +284,10 @@ namespace dalnetix
 					else
 					{
 						actionButton1.Disable();
-						ExpandText();
+						if (Action2Active)
+							ShrinkText();
+						else
+							ExpandText();
 					}
 
 					actionButton1._active = value;
@@ -319,7 +322,10 @@ namespace dalnetix
 					else
 					{
 						actionButton2.Disable();
-						ExpandText();
+						if (Action1Active)
+							ShrinkText();
+						else
+							ExpandText();
 					}
 
 					actionButton2._active = value;
@@ -375,10 +381,13 @@ namespace dalnetix
 			myBgIcon._width = myData.BackgroundWidth;
 
 			if (hasAction1)
+			{
 				myBgIcon._left += (int)actionButton1.Width;
+				myBgIcon._width -= (int)actionButton1.Width;
+			}
 
 			if (hasAction2)
-				myBgIcon._width -= (int)actionButton2.Width + (hasAction1 ? (int)actionButton1.Width : 0);
+				myBgIcon._width -= (int)actionButton2.Width;
 
 			myBgIcon.Enable();
 		}
@@ -394,6 +403,8 @@ namespace dalnetix
 		private void ShrinkText()
 		{
 			myText.Collapse();
+			myText._left = myData.TextLeft;
+			myText._width = myData.TextWidth;
 
 			if (hasAction1)
 			{

@@ -46,6 +46,8 @@ namespace dalnetix.UI.Module.Chart
         // --------------------------------------
         // Timer to reload chart
         Timer myReloadTimer;
+        // between Start and Stop: only then the timer reloads
+        volatile bool isRunning;
 
         int myChartNo;
         bool myNeed2YAxis;
@@ -347,6 +349,7 @@ namespace dalnetix.UI.Module.Chart
         public override void Start()
          {
              this.Visibility = Visibility.Visible;
+             isRunning = true;
              this.SetValue( Canvas.LeftProperty, 0d );
              this.SetValue( Canvas.TopProperty, 0d );
 
@@ -363,6 +366,8 @@ namespace dalnetix.UI.Module.Chart
         public override void Stop()
         {
             this.Loaded -= OnLoad;
+            isRunning = false;
+            myReloadTimer.Stop();
             clear();
         }
 
@@ -1074,6 +1079,8 @@ namespace dalnetix.UI.Module.Chart
 
         private void ReloadChart()
         {
+            if (!isRunning)
+                return;
             CLog.logInfo("QUAD", "Reload BarChart (byTimer)");
             ReDrawChart(myChartNo);
         }
@@ -1090,7 +1097,8 @@ namespace dalnetix.UI.Module.Chart
             }
             finally
             {
-                myReloadTimer.Start();
+                if (isRunning)
+                    myReloadTimer.Start();
             }
         }
 

@@ -32,7 +32,7 @@ namespace dalnetix.UI.Cell
 		{
 			try
 			{
-				if (data.BorderData != null)
+				if (data != null && data.BorderData != null)
 				{
 					border = new CIconVector(data.BorderData);
 					border.SetValue(Canvas.TopProperty, (double)top);

@@ -117,7 +117,7 @@ namespace dalnetix.UI.Cell
 
             parent.Children.Add(result);
 
-            result.Run(0);
+            result.Run(0, 0);
 
 
             return result;
@@ -148,7 +148,7 @@ namespace dalnetix.UI.Cell
             try
             {
                 //trap top line
-                if (data.LineData != null)
+                if (data != null && data.LineData != null)
                 {
                     line = new CPopupClickArea(popup, data.LineData);
                     line._key = key;
@@ -189,6 +189,8 @@ namespace dalnetix.UI.Cell
         {
             base.Load(item);
 
+            if (line == null)
+                return;
             line.Disable();
 
             if (item != null)

@@ -460,7 +460,7 @@ namespace dalnetix.UI.Cell
 
         public void Load(string label, string value)
         {
-            if (label != null && value != null)
+            if (label != null && value != null && this.label != null && this.value != null)
             {
                 this.label._text = label;
                 this.value._text = value;

@@ -47,14 +47,14 @@ namespace dalnetix.UI.Cell
 
 			try
 			{
-				if (data.TextData != null)
+				if (data != null && data.TextData != null)
 				{
 					text = new CText(data.TextData);
 					text.SetValue(Canvas.TopProperty, (double)top);
 					text.run(this);
 				}
 
-				if (data.IconData != null)
+				if (data != null && data.IconData != null)
 				{
 					icon = new CIconVector(data.IconData);
 					icon._visible = false;
@@ -113,8 +113,10 @@ namespace dalnetix.UI.Cell
 		
 		public virtual void ClearContent()
 		{
-			icon.ClearContent();
-			text.ClearContent();
+			if (icon != null)
+				icon.ClearContent();
+			if (text != null)
+				text.ClearContent();
 		}
 
 		public void SetContent(string text)

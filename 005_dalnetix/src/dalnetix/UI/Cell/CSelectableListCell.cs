@@ -285,7 +285,8 @@ namespace dalnetix.UI.Cell
         {
             base.Load(item);
 
-            mark._visible = (item != null) ? item.Selected : false;
+            if (mark != null)
+                mark._visible = (item != null) ? item.Selected : false;
         }
 
 

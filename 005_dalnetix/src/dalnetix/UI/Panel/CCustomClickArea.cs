@@ -87,11 +87,11 @@ namespace dalnetix.UI.Panel {
                     break;
 
                 case VisibilityMode.Icon:
-                    if (text != null) text._visible = enable;
+                    if (icon != null) icon._visible = enable;
                     break;
 
                 case VisibilityMode.Text:
-                    if (icon != null) icon._visible = enable;
+                    if (text != null) text._visible = enable;
                     break;
             }
         }

@@ -184,7 +184,7 @@ namespace dalnetix.UI.Panel {
                     int.TryParse(xml.GetAttribute("font"), out fontID);
 
                     if (!double.TryParse(xml.GetAttribute("fontSize"), out fontSize)) {
-                        fontSize = 10.0;
+                        fontSize = (fontID > 0) ? 0.0 : 10.0;
                     }
 
                     if (!double.TryParse(xml.GetAttribute("lineHeight"), NumberStyles.Number, CultureInfo.InvariantCulture, out lineHeight)) {

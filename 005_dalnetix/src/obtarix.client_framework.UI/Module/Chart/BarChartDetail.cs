@@ -376,8 +376,8 @@ namespace dalnetix.UI.Module.Chart
 			myMaxValue1 = _val1;
 			myMaxValue2 = _val1;
 			if (_has2Axis) {
-				myMaxValue1 = _val2;
-				myMaxValue2 = _val1;
+				myMaxValue1 = _val1;
+				myMaxValue2 = _val2;
 			}
 
 			for(int i=0;i<myValues_1.Length;i++)

@@ -122,7 +122,7 @@ namespace dalnetix.UI.Extension
             int i = 0;
             while (i < level)
             {
-                parent = parents[i].Parent as T;
+                parent = (i == 0 ? element : parents[i]).Parent as T; // element need not be a T itself
                 if (parent == null)
                 {
                     break;

@@ -148,6 +148,8 @@ namespace dalnetix.UI.Panel
         {
             this.Width = width;
             this.Height = height;
+            if (this.icon == null)
+                return;
             this.icon._width = width;
             this.icon._height = height;
             this.icon.Width = width;

@@ -222,7 +222,7 @@ namespace dalnetix
                     {
                         this.myHeight = value;
 
-                        if (icoCanvas != null && myHeight != icoCanvas.Height)
+                        if (icoCanvas != null) // also back to the native size: scale 1
                         {
                             double scaleX = (double)myWidth / icoCanvas.Width;
                             double scaleY = (double)myHeight / icoCanvas.Height;
@@ -293,7 +293,7 @@ namespace dalnetix
                     {
                         myWidth = value;
 
-                        if (icoCanvas != null && myWidth != icoCanvas.Width)
+                        if (icoCanvas != null) // also back to the native size: scale 1
                         {
                             double scaleX = (double)myWidth / icoCanvas.Width;
                             double scaleY = (double)myHeight / icoCanvas.Height;

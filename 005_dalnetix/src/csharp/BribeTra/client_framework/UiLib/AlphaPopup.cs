@@ -154,7 +154,8 @@ namespace dalnetix
                 myOnConfirm = _onConfirm;
                 if (displayCanvas != null)
                 {
-                    displayCanvas.Children.Add(this);
+                    if (!displayCanvas.Children.Contains(this))
+                        displayCanvas.Children.Add(this);
                     myTitle._text = _title;
                     sliceList.Clear();
                     String body = CTranslate.translate(_body);

@@ -69,10 +69,10 @@ namespace dalnetix
 
         private void loadXmlData (XmlReader _xml)
         {
-            myLeft = _xml.GetAttribute("left");
-            myTop = _xml.GetAttribute("top");
-            myWidth = _xml.GetAttribute("width");
-            myHeight = _xml.GetAttribute("height");
+            myLeft = _xml.GetAttribute("left") ?? myLeft;
+            myTop = _xml.GetAttribute("top") ?? myTop;
+            myWidth = _xml.GetAttribute("width") ?? myWidth;
+            myHeight = _xml.GetAttribute("height") ?? myHeight;
 
             String ico = _xml.GetAttribute("ico_up");
             if (ico != null && ico.Length > 0)
@@ -273,6 +273,7 @@ namespace dalnetix
         {
             onShortClick = _onShortClick;
             onLongClick = _onLongClick;
+            hasLongClick = (_onLongClick != null);
             run(_parent);
         }
 
@@ -408,10 +409,29 @@ namespace dalnetix
             }
         }
 
+        private void clickLong()
+        {
+            if (onLongClickKey != null)
+            {
+                onLongClickKey(clickKeyLong);
+            }
+            if (onLongClick != null)
+            {
+                onLongClick();
+            }
+        }
+
         private void onRepeatTimer(Object sender, EventArgs e)
         {
             myRepeatTimer.Interval = new TimeSpan(0, 0, 0, 0, dynamic_delay);
-            if (isDown)
+            if (isDown && hasLongClick)
+            {
+                // long click: once after init_delay, no short click on release
+                myRepeatTimer.IsEnabled = false;
+                isRepeating = true;
+                clickLong();
+            }
+            else if (isDown)
             {
                 dynamic_delay -= 20;
                 if (dynamic_delay <= 100)
@@ -476,7 +496,7 @@ namespace dalnetix
                     {
                         dynamic_delay = repeat_delay;
                         myRepeatTimer.Interval = new TimeSpan(0, 0, 0, 0, init_delay);
-                        myRepeatTimer.IsEnabled = canRepeat;
+                        myRepeatTimer.IsEnabled = canRepeat || hasLongClick;
                     }
                 }
             }

@@ -49,7 +49,7 @@ namespace dalnetix.UI.Module.Chart
                     CQuadEnvironment._item.getArchiv(GetStartDate(_count), _timespan, _count, key, intervals, onArchiveItemCompleteDay, onArchiveComplete);
                     break;
                 case "W":
-                    int days = (_count - 1) * 7 + GetDaysOfCurrentWeek();
+                    int days = (_count - 1) * 7 + GetDaysOfCurrentWeek() + 1; // mit heute: die Wochen beginnen am Montag
                     CQuadEnvironment._item.getArchiv(GetStartDate(days), _timespan, days, key, intervals, onArchiveItemCompleteWeek, onArchiveComplete);
                     break;
             }
@@ -114,7 +114,7 @@ namespace dalnetix.UI.Module.Chart
 
         private void onArchiveItemCompleteWeek(int _key, int[] _count, double[] _sum, double[] _min, double[] _max)
         {
-            int d = 1; double final = 0; int count = 0; double value = 0;
+            int d = 1; double wMin = 0, wMax = 0, wSum = 0; int wCount = 0; int count = 0; double value = 0;
             DataSet workDataSet = GetDataSet(_key);
             ArchiveDataSetConfiguration conf = GetArchiveConfigurationByArchiveID(_key);
 
@@ -124,17 +124,24 @@ namespace dalnetix.UI.Module.Chart
 
                 for (int i = 0; i < _count.Length; i++)
                 {
-                    value = GetAggregationValue(conf.AggregationType,_min[i], _max[i], _sum[i], _count[i]);
-                    final += value;
-                    if (d == 7)
+                    // Woche aus den Tagen: kleinstes Minimum, größtes Maximum, Summe durch Anzahl
+                    if (_count[i] > 0)
                     {
-                        DataValue dv = new DataValue(final, GetCalenderWeek(count, false), GetCalenderWeek(count, true));
+                        wMin = (wCount == 0) ? _min[i] : Math.Min(wMin, _min[i]);
+                        wMax = (wCount == 0) ? _max[i] : Math.Max(wMax, _max[i]);
+                    }
+                    wSum += _sum[i];
+                    wCount += _count[i];
+                    if (d == 7 || i == _count.Length - 1) // volle Woche, oder die laufende
+                    {
+                        value = GetAggregationValue(conf.AggregationType, wMin, wMax, wSum, wCount);
+                        DataValue dv = new DataValue(value, GetCalenderWeek(count + 1, false), GetCalenderWeek(count + 1, true)); // 1 … 52, die letzte ist diese Woche
                         workDataSet.Values.Add(dv);
 
                         if (this.OnDataValue != null)
                             this.OnDataValue(conf.Layer, dv);
 
-                        d = 0; final = 0;
+                        d = 0; wMin = 0; wMax = 0; wSum = 0; wCount = 0;
                         count++;
                     }
                     d++;

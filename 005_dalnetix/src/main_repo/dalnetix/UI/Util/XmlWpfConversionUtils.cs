@@ -34,6 +34,9 @@ namespace dalnetix.UI.Util
                         // left = right = x, top = bottom = y
                         case 2: return new Thickness(values[0], values[1], values[0], values[1]);
 
+                        // left = x, top = y, right = z, bottom = y
+                        case 3: return new Thickness(values[0], values[1], values[2], values[1]);
+
                         // left = x, top = y, right = z, bottom = u
                         default: return new Thickness(values[0], values[1], values[2], values[3]);
                     }

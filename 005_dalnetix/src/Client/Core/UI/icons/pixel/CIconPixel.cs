@@ -92,6 +92,7 @@ namespace dalnetix
             if (stream != null)
             {
               image.BeginInit();
+              image.CacheOption = BitmapCacheOption.OnLoad; // der Stream wird gleich geschlossen
               image.StreamSource = stream;
               image.EndInit();
 
@@ -211,6 +212,7 @@ namespace dalnetix
                 if (iconData != null)
                 {
                   image.BeginInit();
+                  image.CacheOption = BitmapCacheOption.OnLoad; // der Stream wird gleich geschlossen
                   image.StreamSource = iconData;
                   image.EndInit();
                   calcImage(image.Width, image.Height);

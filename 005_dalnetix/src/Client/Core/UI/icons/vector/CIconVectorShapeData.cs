@@ -31,7 +31,7 @@ namespace dalnetix
       Fill = false;
     }
 
-    public CIconVectorShapeData(XmlReader _xml)
+    public CIconVectorShapeData(XmlReader _xml) : this()
     {
       loadXmlData(_xml);
     }

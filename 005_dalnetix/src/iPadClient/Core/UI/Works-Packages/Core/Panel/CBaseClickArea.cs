@@ -115,6 +115,8 @@ namespace dalnetix.UI.Panel
 		{
 			base.Size(width, height);			
 			
+			if (overlayIcon == null)
+				return;
 			overlayIcon._width = width;
 			overlayIcon._height = height;
 			

@@ -125,6 +125,8 @@ namespace dalnetix.UI.Panel
 					case XmlNodeType.Element:
 						switch (xml.Name) {
 						case "area":
+							if (index >= areasData.Length)
+								break; // only areasCapacity areas
 							using (XmlReader subxml = xml.ReadSubtree()) {
 								D d = new D();
 								d.LoadData(subxml);

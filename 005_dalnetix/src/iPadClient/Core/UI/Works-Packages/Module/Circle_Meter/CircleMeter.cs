@@ -109,7 +109,8 @@ namespace dalnetix.UI.Module
 				
 				// insert indicator into root...
 				indicator = CMutableIconVector.create(data.IndicatorData, this);
-				indicator.AnimationDuration = data.Configuration.AnimationDuration;
+				if (data.Configuration != null)
+					indicator.AnimationDuration = data.Configuration.AnimationDuration;
 				
 				// insert value into root...
 				valueText = CText.create(data.ValueData, this);
@@ -330,7 +331,7 @@ namespace dalnetix.UI.Module
 			public void Calibrate(int  minValue, int maxValue)
 			{
 				// calculate zero offset
-				offset = Math.Abs(minValue);
+				offset = minValue * -1;
 				
 				// calculate value range
 				signed = !(minValue >= 0);
