@@ -299,6 +299,7 @@ namespace dalnetix
 
             onLongClickKey = _onLongClick;
             clickKeyLong = _keyLong;
+            hasLongClick = (_onLongClick != null);
 
             run(_parent);
         }
