@@ -240,11 +240,11 @@ namespace dalnetix {
 					if(capsArea != null)
 						capsArea._secState = isCapsLock;
 					break;
-				case keyToogleLanguage :
+				case keyToggleLanguage :
 					isSecondLanguage = !isSecondLanguage;
 					setLayoutPage();
 					break;
-				case keyToogleSpecial :
+				case keyToggleSpecial :
 					isSpecialCharacter = !isSpecialCharacter;
 					setLayoutPage();
 					break;
@@ -419,8 +419,8 @@ namespace dalnetix {
 		private int myHeight;
 
 		public const int keyCapsLock = 901;
-		public const int keyToogleLanguage = 902;
-		public const int keyToogleSpecial = 903;
+		public const int keyToggleLanguage = 902;
+		public const int keyToggleSpecial = 903;
 		public const int keyShift = 904;
 		public const int keyTabLeft = 905;
 		public const int keyTabRight = 906;

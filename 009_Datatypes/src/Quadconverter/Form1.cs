@@ -112,7 +112,7 @@ namespace Quadconverter
                 CSystem.write_index_var(CReader.users);
                 CSystem.write_user_uhr();
 
-                CTemp.write_timer_txt();
+                CTimer.write_timer_txt();
                 CSystem.write_index_fix(CReader.users);
             }
             catch (Exception e)

@@ -5,7 +5,7 @@ using Quadconverter.Datatypes;
 
 namespace Quadconverter.OutputFiles
 {
-    class CTemp
+    class CTimer
     {
         // ---  ---  ---  ---  ---  ---  ---  ---  ---  ---  ---  ---  ---  ---  ---  ---  ---  ---  ---  ---  ---  ---  ---  ---  ---  ---  ---  ---  
         public static int TIMER_MAX = 200;

@@ -336,9 +336,9 @@ namespace dalnetix.UI.Frame
                         {
                             Area.Size((int)(Area.Width * 2d), (int)Area.Height);
                         }
-                        if (HightlightBackground != null)
+                        if (HighlightBackground != null)
                         {
-                            HightlightBackground._width *= 2;
+                            HighlightBackground._width *= 2;
                         }
                         CreateComponents(data_1x3);
                         break;

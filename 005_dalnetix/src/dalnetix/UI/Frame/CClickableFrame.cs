@@ -18,7 +18,7 @@ namespace dalnetix.UI.Frame
     {
         protected static CClickableFrame.Data data;
         private CClickArea area;
-        private CIconVector hightlightBackground;
+        private CIconVector highlightBackground;
 
 
 
@@ -45,11 +45,11 @@ namespace dalnetix.UI.Frame
 
 
 
-        protected CIconVector HightlightBackground
+        protected CIconVector HighlightBackground
         {
             get
             {
-                return hightlightBackground;
+                return highlightBackground;
             }
         }
 
@@ -85,8 +85,8 @@ namespace dalnetix.UI.Frame
 
 
                     //trap highlight
-                    hightlightBackground = CIconVector.create(data.HighlightBackgroundName, data.AreaData.Width, data.AreaData.Height, this);
-                    hightlightBackground.Collapse();
+                    highlightBackground = CIconVector.create(data.HighlightBackgroundName, data.AreaData.Width, data.AreaData.Height, this);
+                    highlightBackground.Collapse();
                 }
             }
             catch (System.Exception e)
@@ -111,10 +111,10 @@ namespace dalnetix.UI.Frame
 
 
                 //trap highlight
-                if (hightlightBackground != null)
+                if (highlightBackground != null)
                 {
-                    hightlightBackground.clear();
-                    hightlightBackground = null;
+                    highlightBackground.clear();
+                    highlightBackground = null;
                 }
             }
             catch (System.Exception e)
@@ -126,26 +126,26 @@ namespace dalnetix.UI.Frame
 
 
         /// <summary>
-        /// hightlightBackground 컴포넌트를 활성화한다.
+        /// highlightBackground 컴포넌트를 활성화한다.
         /// </summary>
         public void Mark()
         {
-            if (hightlightBackground != null)
+            if (highlightBackground != null)
             {
-                hightlightBackground.Enable();
+                highlightBackground.Enable();
             }
         }
 
 
 
         /// <summary>
-        /// hightlightBackground 컴포넌트를 비활성화한다.
+        /// highlightBackground 컴포넌트를 비활성화한다.
         /// </summary>
         public void Unmark()
         {
-            if (hightlightBackground != null)
+            if (highlightBackground != null)
             {
-                hightlightBackground.Collapse();
+                highlightBackground.Collapse();
             }
         }
 

@@ -7,7 +7,7 @@ using dalnetix.UI.Util;
 
 namespace dalnetix.UI.Panel {
     public class CCustomClickArea : CBaseClickArea {
-        #region Enumrator
+        #region Enumerator
 
         public enum VisibilityMode : byte {
             Icon = 0x00,

@@ -32,7 +32,7 @@ namespace dalnetix.UI.Panel {
 
         #endregion
 
-        #region Public Properies
+        #region Public Properties
 
         public string Text2 {
             get { return text2 == null ? null : text2._text; }

@@ -98,7 +98,7 @@ namespace dalnetix.UI.Panel {
 
             #endregion
 
-            #region Public Proeprties
+            #region Public Properties
 
             public FigureData FigureData { get; private set; }
             public CoordinateData ImageData { get; private set; }

@@ -77,7 +77,7 @@ namespace dalnetix.UI.Panel {
             paragraph = new Paragraph();
             body = new Run();
 
-            InitializeSetttings();
+            InitializeSettings();
 
             paragraph.Inlines.Add(body);
             Document.Blocks.Add(paragraph);
@@ -104,7 +104,7 @@ namespace dalnetix.UI.Panel {
 
         #region Private Methods
 
-        private void InitializeSetttings() {
+        private void InitializeSettings() {
             #region Set values
 
             IsSelectionEnabled = false; // Avoid copy text

@@ -862,7 +862,7 @@ namespace dalnetix.UI.Popup
                 myColorRing.run( (Canvas)this);
                 myColorRing.MouseMove += new MouseEventHandler( onColorRing_MouseMove );
                 myColorRing.MouseLeftButtonDown += new MouseButtonEventHandler( onColorRing_MouseLeftButtonDown );
-                myColorRing.MouseLeftButtonUp += new MouseButtonEventHandler( onColorRing__MouseLeftButtonUp );
+                myColorRing.MouseLeftButtonUp += new MouseButtonEventHandler( onColorRing_MouseLeftButtonUp );
 
                 myColorPreview = new CIconVector( data.ColorPreviewData );
                 myColorPreview.runShape( (Canvas)this, data.ColorPreviewData);
@@ -939,7 +939,7 @@ namespace dalnetix.UI.Popup
                 myPickerActive = true;
         }
 
-        public void onColorRing__MouseLeftButtonUp( object sender, MouseEventArgs e )
+        public void onColorRing_MouseLeftButtonUp( object sender, MouseEventArgs e )
         {
                 myPickerActive = false;
                 Point myPoint = e.GetPosition( myColorRing );
@@ -1182,7 +1182,7 @@ namespace dalnetix.UI.Popup
             CreateDocument();
 
             Document.Loaded += OnDocumentLoaded;
-            Document.LayoutUpdated += OnLayoutUpated;
+            Document.LayoutUpdated += OnLayoutUpdated;
 		}
         
         #region Show/Hide
@@ -1295,7 +1295,7 @@ namespace dalnetix.UI.Popup
                 }
             }
         }
-        private void OnLayoutUpated( object sender, EventArgs args )
+        private void OnLayoutUpdated( object sender, EventArgs args )
         {
             AdjustScrollButtons();
         }

@@ -13,7 +13,7 @@ namespace dalnetix.UI.Module.Chart
             CurrentValue = new DataValue(0.0);
         }
 
-        public int AchiveID
+        public int ArchiveID
         {
             get
             {

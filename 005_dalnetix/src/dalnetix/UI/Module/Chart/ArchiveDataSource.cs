@@ -16,7 +16,7 @@ namespace dalnetix.UI.Module.Chart
         public void AppendArchive(ArchiveDataSetConfiguration ac)
         {
             archiveConfigs.Add(ac);
-            DataSet ds = new DataSet(ac.AchiveID);
+            DataSet ds = new DataSet(ac.ArchiveID);
             AppendDataSet(ds);
         }
 
@@ -135,7 +135,7 @@ namespace dalnetix.UI.Module.Chart
                     if (d == 7 || i == _count.Length - 1) // volle Woche, oder die laufende
                     {
                         value = GetAggregationValue(conf.AggregationType, wMin, wMax, wSum, wCount);
-                        DataValue dv = new DataValue(value, GetCalenderWeek(count + 1, false), GetCalenderWeek(count + 1, true)); // 1 … 52, die letzte ist diese Woche
+                        DataValue dv = new DataValue(value, GetCalendarWeek(count + 1, false), GetCalendarWeek(count + 1, true)); // 1 … 52, die letzte ist diese Woche
                         workDataSet.Values.Add(dv);
 
                         if (this.OnDataValue != null)
@@ -200,7 +200,7 @@ namespace dalnetix.UI.Module.Chart
             int[] ids = new int[archiveConfigs.Count];
             for (int i = 0; i < archiveConfigs.Count; i++)
             {
-                ids[i] = archiveConfigs[i].AchiveID;
+                ids[i] = archiveConfigs[i].ArchiveID;
             }
             return ids;
         }
@@ -209,7 +209,7 @@ namespace dalnetix.UI.Module.Chart
         {
             foreach (ArchiveDataSetConfiguration ac in archiveConfigs)
             {
-                if (ac.AchiveID == id)
+                if (ac.ArchiveID == id)
                     return ac;
             }
             return null;

@@ -80,7 +80,7 @@ namespace dalnetix.UI.Module.Chart
         CText lblValue1;
         CIconVector icoSerial2;
         CText lblValue2;
-        ChartStaticticInfo statisticInfo;
+        ChartStatisticInfo statisticInfo;
 
         DataSource dataSource;
         List<BarChartDetailData> myChartDetails = new List<BarChartDetailData>();
@@ -485,8 +485,8 @@ namespace dalnetix.UI.Module.Chart
                                 val.Name = DataSource.GetWeekDay(28, (i - 1), true);
                                 break;
                             case "52w":
-                                val.ShortName = DataSource.GetCalenderWeek(i, false );
-                                val.Name = DataSource.GetCalenderWeek(i, true);
+                                val.ShortName = DataSource.GetCalendarWeek(i, false );
+                                val.Name = DataSource.GetCalendarWeek(i, true);
                                 break;
                             default:
                                 val.ShortName = "-";
@@ -743,7 +743,7 @@ namespace dalnetix.UI.Module.Chart
 
             if (UseStatisticInfo)
             {
-                statisticInfo = new ChartStaticticInfo(statisticInfoData, myLayerType);
+                statisticInfo = new ChartStatisticInfo(statisticInfoData, myLayerType);
                 statisticInfo.Unit1 = Unit1;
                 statisticInfo.Unit2 = Unit2;
                 statisticInfo.run(this);

@@ -97,7 +97,7 @@ namespace dalnetix.UI.Module.Chart
 		#endregion
 	}
 
-	class ChartStaticticInfo
+	class ChartStatisticInfo
 	{
 		#region Member Variables
 		internal CIconVector ico_InfoMin;
@@ -163,7 +163,7 @@ namespace dalnetix.UI.Module.Chart
 		}
 		#endregion
 		
-		internal ChartStaticticInfo(ChartStatisticInfoData _data, LAYOUT_TYPE _type)
+		internal ChartStatisticInfo(ChartStatisticInfoData _data, LAYOUT_TYPE _type)
 		{
 			ico_InfoMin = new CIconVector(_data.ico_InfoMin_Data);
 			ico_InfoMin._left += _data.left;

@@ -91,10 +91,10 @@ namespace dalnetix.UI.Module.Chart
 		}
 	}
 	
-	public class DataReuestInfo {
+	public class DataRequestInfo {
 		public object id = null;
 		DataSourceType type;
-		public DataReuestInfo() {
+		public DataRequestInfo() {
 		}
 	}
 	

@@ -113,7 +113,7 @@ namespace dalnetix.UI.Module.Chart
             return "?";
         }
 
-        public static string GetCalenderWeek(int no, bool _detail)
+        public static string GetCalendarWeek(int no, bool _detail)
         {
             int week = 0; 
             int year = DateTime.Now.Year;

@@ -24,7 +24,7 @@ namespace dalnetix.UI.Module.Chart
 		public void AppendArchive (ArchiveDataSetConfiguration ac)
 		{
 			archiveConfigs.Add (ac);
-			DataSet ds = new DataSet (ac.AchiveID);
+			DataSet ds = new DataSet (ac.ArchiveID);
 			this.AppendDataSet (ds);
 		}
 		
@@ -133,8 +133,8 @@ namespace dalnetix.UI.Module.Chart
 			
 			for (int i = 0; i < count; i++) {
 				DataValue dv = new DataValue (data[layer - 1 ,i],
-				                              GetCalenderWeek (i, false),
-				                              GetCalenderWeek (i, true));
+				                              GetCalendarWeek (i, false),
+				                              GetCalendarWeek (i, true));
 				
 				if (SimulationData != null) {
 					dv.Value = SimulationData.GetValue(DataSourceType.bar_52w, layer, i, dv.Value);
