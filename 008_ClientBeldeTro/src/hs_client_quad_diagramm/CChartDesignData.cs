@@ -283,8 +283,8 @@ namespace hs_client_quad_diagramm
             graphCanvas = new Canvas();
             graphCanvas.SetValue(Canvas.LeftProperty, (double)graphLeft);
             graphCanvas.SetValue(Canvas.TopProperty, (double)graphTop);
-            graphCanvas.Width = (double)graphWidth;
-            graphCanvas.Height = (double)graphHeight;
+            graphCanvas.Width = graphWidth;
+            graphCanvas.Height = graphHeight;
             baseCanvas.Children.Add(graphCanvas);
 
             int lineIndex = 0;
