@@ -98,8 +98,8 @@ namespace Quadconverter
 
                 CSystem.write_user_ko(CConvert.KOsToUsergroups);
                 CSystem.write_trans_ko(CConvert.KOsToUsergroups);
-                CSystem.write_user_arch(CPlugins.archievesToUsergrps);
-                CSystem.write_trans_arch(CPlugins.archievesToUsergrps);
+                CSystem.write_user_arch(CPlugins.archivesToUsergrps);
+                CSystem.write_trans_arch(CPlugins.archivesToUsergrps);
                 CSystem.write_user_msg(CPlugins.msgsToUsergrps);
                 CSystem.write_trans_msg(CPlugins.msgsToUsergrps);
                 CSystem.write_user_camarch(CPlugins.camArchsToUsergrps);

@@ -11,7 +11,7 @@ namespace Quadconverter.OutputFiles
 {
     class CPlugins
     {
-        public static Dictionary<long, UInt64> archievesToUsergrps = null;
+        public static Dictionary<long, UInt64> archivesToUsergrps = null;
         public static Dictionary<long, UInt64> msgsToUsergrps = null;
         public static Dictionary<long, UInt64> camArchsToUsergrps = null;
 
@@ -22,21 +22,21 @@ namespace Quadconverter.OutputFiles
         {
             string srcPath, dstPath, dstPath2;
 
-            foreach (CPlugin CPlg in CReader.plugins)
+            foreach (CPlugin plugin in CReader.plugins)
             {
-                srcPath = Path.Combine(CConfig.PluginPath, @"data\" + CPlg.id);                    // the path of the source data
+                srcPath = Path.Combine(CConfig.PluginPath, @"data\" + plugin.id);                    // the path of the source data
 
                 dstPath = "";
                 dstPath2 = "";
 
-                if ((CPlg.masterID == null) || (CPlg.masterID == ""))       // only move non-wrapper plugins
+                if ((plugin.masterID == null) || (plugin.masterID == ""))       // only move non-wrapper plugins
                 {
                     // Do actions for plugin-assembly
                     dstPath = Path.Combine(CConfig.OutputPath, CPlugins.assemblyDir);
-                    dstPath = Path.Combine(dstPath, CPlg.id + "_client.dll");               // create the destination path of the assembly
+                    dstPath = Path.Combine(dstPath, plugin.id + "_client.dll");               // create the destination path of the assembly
                     CFileIO.checkDirs(dstPath);              // check if the directory exist, create if missing
 
-                    dstPath2 = Path.Combine(srcPath, CPlg.id + "_client.dll");
+                    dstPath2 = Path.Combine(srcPath, plugin.id + "_client.dll");
                     if (File.Exists(dstPath2))
                     {
                         File.Copy(dstPath2, dstPath, true);        // copy file to output dir
@@ -44,16 +44,16 @@ namespace Quadconverter.OutputFiles
                     }
                     else
                     {
-                        CLog.logError("Das Assembly '" + dstPath2 + "' wurde nicht gefunden.", CLog.Errortype.fatal, "kfasnf", CLog.Itemtype.plugin, CPlg.id);
+                        CLog.logError("Das Assembly '" + dstPath2 + "' wurde nicht gefunden.", CLog.Errortype.fatal, "kfasnf", CLog.Itemtype.plugin, plugin.id);
                     }
                 }
 
                 // Do actions for plugin-language
                 dstPath = Path.Combine(CConfig.OutputPath, CPlugins.languageDir);
-                dstPath = Path.Combine(dstPath, CPlg.id + "_lang.xml");               // create the destination path of the language file
+                dstPath = Path.Combine(dstPath, plugin.id + "_lang.xml");               // create the destination path of the language file
                 CFileIO.checkDirs(dstPath);              // check if the directory exist, create if missing
 
-                dstPath2 = Path.Combine(srcPath, CPlg.id + "_lang.xml");
+                dstPath2 = Path.Combine(srcPath, plugin.id + "_lang.xml");
                 if (File.Exists(dstPath2))
                 {
                     File.Copy(dstPath2, dstPath, true);        // copy file to output dir
@@ -62,7 +62,7 @@ namespace Quadconverter.OutputFiles
                 }
 
                 // Do actions for plugin-designs
-                foreach (string design in CPlg.designs)
+                foreach (string design in plugin.designs)
                 {
                     if ( ( design != CReader.nameDesign1 || CReader.useDesign1 ) &&
                          ( design != CReader.nameDesign2 || CReader.useDesign2 ) &&
@@ -75,12 +75,12 @@ namespace Quadconverter.OutputFiles
                         int i;
                         for (i = 0; i < 3; i++ )                  // copy design.xml / icons / images
                         {
-                            string[][] dstpathes = { new string[] { CPlg.id + "_design.xml", @"\design" },
-                                                    new string[] { CPlg.id + "_icons.zip",  @"\icons" },
-                                                    new string[] { CPlg.id + "_images.zip", @"\images" }
+                            string[][] dstpathes = { new string[] { plugin.id + "_design.xml", @"\design" },
+                                                    new string[] { plugin.id + "_icons.zip",  @"\icons" },
+                                                    new string[] { plugin.id + "_images.zip", @"\images" }
                             };
 
-                            srcPath = Path.Combine(CConfig.PluginPath, @"data\" + CPlg.id + @"\" + design);
+                            srcPath = Path.Combine(CConfig.PluginPath, @"data\" + plugin.id + @"\" + design);
                             srcPath = Path.Combine(srcPath, dstpathes[i][0]);          // distinct between Design-XML and images/icons
 
                             dstPath = Path.Combine(CConfig.OutputPath, @"hsupload\quad\plugins\");
@@ -96,7 +96,7 @@ namespace Quadconverter.OutputFiles
                             else
                             {
                                 if (i == 1)
-                                    CPlg.hasIcons_zip = false;  // icons files not founded.
+                                    plugin.hasIcons_zip = false;  // icons files not founded.
                             }
 
                         }
@@ -104,13 +104,13 @@ namespace Quadconverter.OutputFiles
                 }
             }
 
-            foreach (CPluginInstance CPlgInst in CReader.pluginInstances)
+            foreach (CPluginInstance pluginInstance in CReader.pluginInstances)
             { 
                 // copy plugin-instance XML to design upload
-                dstPath = Path.Combine(CConfig.OutputPath, @"hsupload\quad\plugins\project\" + CPlgInst.parentPlugin.id + "_" + CPlgInst.id.ToString() + ".xml");
+                dstPath = Path.Combine(CConfig.OutputPath, @"hsupload\quad\plugins\project\" + pluginInstance.parentPlugin.id + "_" + pluginInstance.id.ToString() + ".xml");
                 CFileIO.checkDirs(dstPath);              // check if the directory exist, create if missing
 
-                srcPath = Path.Combine(CConfig.OutputPath, @"quadconfig\plugins\" + CPlgInst.parentPlugin.id + "_" + CPlgInst.id.ToString() + ".xml");
+                srcPath = Path.Combine(CConfig.OutputPath, @"quadconfig\plugins\" + pluginInstance.parentPlugin.id + "_" + pluginInstance.id.ToString() + ".xml");
 
                 if (File.Exists(srcPath))
                 {
@@ -125,7 +125,7 @@ namespace Quadconverter.OutputFiles
             // Reading the XML
             string path = Path.Combine(CConfig.OutputPath, @"quadconfig\plugins\links.xml");
 
-            CPlugins.archievesToUsergrps = new Dictionary<long, UInt64>();
+            CPlugins.archivesToUsergrps = new Dictionary<long, UInt64>();
             CPlugins.msgsToUsergrps = new Dictionary<long, UInt64>();
             CPlugins.camArchsToUsergrps = new Dictionary<long, UInt64>();
 
@@ -189,13 +189,13 @@ namespace Quadconverter.OutputFiles
 
                                                 if (( CConvert.internalArchivesToSpalten.ContainsKey(id_archive)) && (id_column <= CConvert.internalArchivesToSpalten[id_archive]))
                                                 {
-                                                    if (archievesToUsergrps.ContainsKey(id))
+                                                    if (archivesToUsergrps.ContainsKey(id))
                                                     {
-                                                        archievesToUsergrps[id] |= pli.usergrps;
+                                                        archivesToUsergrps[id] |= pli.usergrps;
                                                     }
                                                     else
                                                     {
-                                                        archievesToUsergrps[id] = pli.usergrps;
+                                                        archivesToUsergrps[id] = pli.usergrps;
                                                     }
                                                 }
                                                 else
