@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Runtime.Serialization.Formatters.Binary;
 using de.welvavia.config_framework;
 using System.Xml;
 
@@ -46,7 +45,7 @@ namespace audio_player_config
             return null;
         }
 
-        public bool DeleteChild(de.welvavia.config_framework.CPluginListItem _child)
+        public bool DeleteChild(CPluginListItem _child)
         {
             return false;
         }
