@@ -117,7 +117,7 @@ namespace HomeServerEts4XmlExtractorApp
                 Console.WriteLine(string.Format("Error: {0}", exc.Message));
             }
 
-            return Selsatia.HomeServer.Ets4Xml2Hsxml2.ExtractorBase.GetNumberForErrorCode(errorCode);
+            return ExtractorBase.GetNumberForErrorCode(errorCode);
         }
 
         /// <summary>
