@@ -148,8 +148,8 @@ namespace dalnetix
 
         if (htmlScaleX > 0 && htmlScaleY > 0)
         {
-          this.Width = (double)myWidth / htmlScaleX;
-          this.Height = (double)myHeight / htmlScaleY;
+          this.Width = myWidth / htmlScaleX;
+          this.Height = myHeight / htmlScaleY;
           this.RenderTransform = new ScaleTransform(htmlScaleX, htmlScaleY);
         }
         else
@@ -158,8 +158,8 @@ namespace dalnetix
           this.Height = myHeight;
         }
 
-        myImageLoad.SetValue(Canvas.TopProperty, (double)((this.Height - _height) / 2.0));
-        myImageLoad.SetValue(Canvas.LeftProperty, (double)((this.Width - _width) / 2.0));
+        myImageLoad.SetValue(Canvas.TopProperty, (this.Height - _height) / 2.0);
+        myImageLoad.SetValue(Canvas.LeftProperty, (this.Width - _width) / 2.0);
 
         baseWidth = _width;
         baseHeight = _height;

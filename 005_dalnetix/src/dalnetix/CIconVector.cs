@@ -224,8 +224,8 @@ namespace dalnetix
 
                         if (icoCanvas != null) // also back to the native size: scale 1
                         {
-                            double scaleX = (double)myWidth / icoCanvas.Width;
-                            double scaleY = (double)myHeight / icoCanvas.Height;
+                            double scaleX = myWidth / icoCanvas.Width;
+                            double scaleY = myHeight / icoCanvas.Height;
 
                             ScaleTransform htmlScale = new ScaleTransform();
                             htmlScale.ScaleX = scaleX;
@@ -295,8 +295,8 @@ namespace dalnetix
 
                         if (icoCanvas != null) // also back to the native size: scale 1
                         {
-                            double scaleX = (double)myWidth / icoCanvas.Width;
-                            double scaleY = (double)myHeight / icoCanvas.Height;
+                            double scaleX = myWidth / icoCanvas.Width;
+                            double scaleY = myHeight / icoCanvas.Height;
 
                             ScaleTransform htmlScale = new ScaleTransform();
                             htmlScale.ScaleX = scaleX;
@@ -456,8 +456,8 @@ namespace dalnetix
                 this.icoCanvas = iconArchiv.getDepotIcon(myIconName);
                 if (myWidth != icoCanvas.Width || myHeight != icoCanvas.Height)
                 {
-                    double scaleX = (double)myWidth / icoCanvas.Width;
-                    double scaleY = (double)myHeight / icoCanvas.Height;
+                    double scaleX = myWidth / icoCanvas.Width;
+                    double scaleY = myHeight / icoCanvas.Height;
 
                     ScaleTransform htmlScale = new ScaleTransform();
                     htmlScale.ScaleX = scaleX;

@@ -179,7 +179,7 @@ namespace dalnetix
                 }
                 if (zipFile != null)
                 {
-                    Stream s = zipFile.GetInputStream((long)idx);
+                    Stream s = zipFile.GetInputStream(idx);
                     ms = new MemoryStream();
                     byte[] data = new byte[10000];
                     int r = s.Read(data, 0, 10000);

@@ -65,8 +65,8 @@ namespace dalnetix
                     myHeight = int.Parse(_data.myHeight);
                 }
 
-                this.Width = (double)myWidth;
-                this.Height = (double)myHeight;
+                this.Width = myWidth;
+                this.Height = myHeight;
 
                 this.SetValue(Canvas.LeftProperty, (double)myLeft);
                 this.SetValue(Canvas.TopProperty, (double)myTop);
@@ -167,7 +167,7 @@ namespace dalnetix
 
             if (markSlide > 0)
             {
-                int _top = (int)Math.Round((double)posItems / (double)(dataSize - viewSize) * markSlide);
+                int _top = (int)Math.Round((double)posItems / (dataSize - viewSize) * markSlide);
                 if (_top > markSlide)
                 {
                     _top = markSlide;

@@ -266,7 +266,7 @@ namespace dalnetix
                 block.Width = textWidth > 0 ? textWidth : double.NaN;
                 double offset = block == myShadowBlock ? myShadowX : 0;
                 block.SetValue(Canvas.LeftProperty, left + offset);
-                block.SetValue(Canvas.TopProperty, block == myShadowBlock ? (double)myShadowY : 0.0);
+                block.SetValue(Canvas.TopProperty, block == myShadowBlock ? myShadowY : 0.0);
             }
             Clip = myWidth > 0 ? new RectangleGeometry(new Rect(0, -myFontSize, myWidth, myFontSize * 3)) : null;
         }

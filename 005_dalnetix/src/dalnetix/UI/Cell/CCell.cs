@@ -77,8 +77,8 @@ namespace dalnetix.UI.Cell
 		{
 			this.data = data;
 
-			Width = (double)data.Width;
-			Height = (double)data.Height;
+			Width = data.Width;
+			Height = data.Height;
 
 			SetValue(Canvas.LeftProperty, (double)data.Left);
 			SetValue(Canvas.TopProperty, (double)top);

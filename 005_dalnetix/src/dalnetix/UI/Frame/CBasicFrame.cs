@@ -386,7 +386,7 @@ namespace dalnetix.UI.Frame
                     if (data.ValueData != null)
                     {
                         myValueString[0] = new CText(data.ValueData);
-                        myValueString[0].run((Canvas)Area);
+                        myValueString[0].run(Area);
                     }
                     break;
 

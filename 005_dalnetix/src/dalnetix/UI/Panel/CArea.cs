@@ -110,8 +110,8 @@ namespace dalnetix.UI.Panel
             {
                 FrameworkElementExtensions.Left(this, this.data.Left);
                 FrameworkElementExtensions.Top(this, this.data.Top);
-                this.Width = (double)this.data.Width;
-                this.Height = (double)this.data.Height;
+                this.Width = this.data.Width;
+                this.Height = this.data.Height;
                 if (!string.IsNullOrEmpty(this.data.IconName))
                 {
                     this.icon = CIconVector.create(data.IconName, data.Width, data.Height, this);

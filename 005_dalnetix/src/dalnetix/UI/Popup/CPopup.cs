@@ -859,19 +859,19 @@ namespace dalnetix.UI.Popup
 			if (data != null)
 			{
 				myColorRing = new CIconVector( data.ColorRingData );
-                myColorRing.run( (Canvas)this);
+                myColorRing.run( this);
                 myColorRing.MouseMove += new MouseEventHandler( onColorRing_MouseMove );
                 myColorRing.MouseLeftButtonDown += new MouseButtonEventHandler( onColorRing_MouseLeftButtonDown );
                 myColorRing.MouseLeftButtonUp += new MouseButtonEventHandler( onColorRing_MouseLeftButtonUp );
 
                 myColorPreview = new CIconVector( data.ColorPreviewData );
-                myColorPreview.runShape( (Canvas)this, data.ColorPreviewData);
+                myColorPreview.runShape( this, data.ColorPreviewData);
 
                 myColorPreview2 = new CIconVector( data.ColorPreview2Data );
-                myColorPreview2.runShape( (Canvas)this, data.ColorPreview2Data );
+                myColorPreview2.runShape( this, data.ColorPreview2Data );
 
                 myColorPreview3 = new CIconVector( data.ColorPreview3Data );
-                myColorPreview3.runShape( (Canvas)this, data.ColorPreview3Data );
+                myColorPreview3.runShape( this, data.ColorPreview3Data );
 
                 clickColorPad = CPopupClickArea.create( this, data.ClickColorPadData, this, 3 );
             }

@@ -36,7 +36,7 @@ namespace dalnetix.UI.Util
                 Storyboard.SetTargetProperty(animation,
                       new PropertyPath(UIElement.OpacityProperty));
 
-                _storyboard.Children.Add((Timeline)animation);
+                _storyboard.Children.Add(animation);
 
                 _storyboard.Begin();
             }

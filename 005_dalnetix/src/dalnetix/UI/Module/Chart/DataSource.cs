@@ -83,7 +83,7 @@ namespace dalnetix.UI.Module.Chart
             {
                 return d.Date.ToString(CTranslate.translate("#formatHeaderDate")) + "  " + d.TimeOfDay.Hours.ToString() + ":00";
             }
-            return ((int)d.TimeOfDay.Hours).ToString();
+            return d.TimeOfDay.Hours.ToString();
         }
 
         public static string GetWeekDay(int _range, int _day, bool _detail)
