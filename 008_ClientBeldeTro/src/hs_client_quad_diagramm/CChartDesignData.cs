@@ -343,7 +343,7 @@ namespace hs_client_quad_diagramm
                 this.valuePointerAxis[color] = chartLine._axis;
 
                 if (this.valuePointer[color] != null)
-                    this.valuePointer[color]._left = (int)chartLineBase[axisKey][color].valuePointerXPos[chartLine._axis];
+                    this.valuePointer[color]._left = chartLineBase[axisKey][color].valuePointerXPos[chartLine._axis];
             }
         }
 
@@ -672,7 +672,7 @@ namespace hs_client_quad_diagramm
 
         protected void drawData(int _axis)
         {
-            double archDivisor = (double)graphWidth / (double)(myTickCount - 1);
+            double archDivisor = (double)graphWidth / (myTickCount - 1);
             double diffYValue = (this.myMaxYValue[_axis] - this.myMinYValue[_axis]) * this.valueFactor[_axis];
             double minYValue = this.myMinYValue[_axis] * this.valueFactor[_axis];
 
