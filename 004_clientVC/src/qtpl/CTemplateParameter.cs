@@ -240,8 +240,7 @@ namespace de.welvavia.config_lib
             {
                 try
                 {
-                    String res = myDefaultValue.Split(new char[] { '.' })[0].Substring(1);
-                    return res;
+                    return myDefaultValue.Split(new char[] { '.' })[0].Substring(1);
                 }
                 catch
                 {
