@@ -18,8 +18,7 @@ namespace hs_client_quad_audio
             {
                 if (_dir != null)
                 {
-                    CAudioItem _itemRet = new CAudioItem(_baseUri, _dir, "", true);
-                    return _itemRet;
+                    return new CAudioItem(_baseUri, _dir, "", true);
                 }
             }
             catch (Exception e) { CLog.logError(e.ToString()); }
@@ -38,8 +37,7 @@ namespace hs_client_quad_audio
 
                     if (_type == "mp3" || _type == "wma")
                     {
-                        CAudioItem _itemRet = new CAudioItem(_baseUri, _uri, _type, false);
-                        return _itemRet;
+                        return new CAudioItem(_baseUri, _uri, _type, false);
                     }
                 }
             }
@@ -90,8 +88,7 @@ namespace hs_client_quad_audio
                     string[] _paths = _uriBase.Split('\\');
                     if (_paths.Length > 0)
                     {
-                        string _result = string.Join(" > ", _paths);
-                        return _result;
+                        return string.Join(" > ", _paths);
                     }
                 }
             }
@@ -116,8 +113,7 @@ namespace hs_client_quad_audio
                     string[] _paths = _dirBase.Split('\\');
                     if (_paths.Length > 0)
                     {
-                        string _result = string.Join(" > ", _paths);
-                        return _result;
+                        return string.Join(" > ", _paths);
                     }
                 }
             }
